@@ -8,7 +8,7 @@ namespace Calnolix.App.OCS
     {
         #region private settings vars
 
-        private static string _rootPath = Path.GetPathRoot(Environment.SystemDirectory) + "CalnolixSettings\\OCS";
+        private static string _rootPath = Path.Combine(Path.GetPathRoot(Environment.SystemDirectory + Path.DirectorySeparatorChar), "CalnolixSettings", "OCS");
 
         private static string _imgPath =
             RootPath + @"\Database\Img";
@@ -71,7 +71,7 @@ namespace Calnolix.App.OCS
 
         private static string _appName = "Calnolix CS";
 
-        private static string _secure64BitKey = "<SECURE_KEY>";
+        private static string _secure64BitKey = "Cx0cs8Ky";
 
         #region LOOK AND FEEL
 

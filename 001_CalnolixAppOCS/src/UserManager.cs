@@ -60,8 +60,8 @@ namespace Calnolix.App.OCS
 				return false;
 		}
 		/// <summary>
-		/// Writes the global licence block and then every user through the encryption stream,
-		/// hidden users included.
+		/// Writes the global licence block and then every user through the encryption stream. Hidden
+		/// users are left out, since LoadFromXml adds them itself.
 		/// </summary>
 		public void SaveToXml() {
 			XmlWriterSettings settings  = new XmlWriterSettings();
@@ -81,6 +81,7 @@ namespace Calnolix.App.OCS
 				usercfgfile.WriteStartElement("users");
 				foreach (DictionaryEntry kv in UserTable) {
 					User u = (User) kv.Value;
+					if (u.Hidden) continue;
 					usercfgfile.WriteStartElement("user");
 					usercfgfile.WriteElementString("username", u.UserName);
 					usercfgfile.WriteElementString("password", u.PassHash);
