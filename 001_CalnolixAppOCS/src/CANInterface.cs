@@ -53,7 +53,7 @@ namespace Calnolix.App.OCS
         }
 
 
-        public void Send(uint id, ulong data, byte size, bool extended)
+        public void Send(uint id, ulong data, byte size, bool extended = false)
         {
             mutex.WaitOne();
             UsbCan.WriteCan(id, data, size, extended);

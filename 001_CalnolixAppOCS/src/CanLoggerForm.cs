@@ -7,8 +7,7 @@ using System.Windows.Forms;
 using System.Resources;
 using System.ComponentModel;
 using System.Drawing;
-using Calnolix.Interop.UsbCan;
-using Calnolix.App.OCS.Common.Logging;
+using static Calnolix.Interop.UsbCan;
 
 
 namespace Calnolix.App.OCS

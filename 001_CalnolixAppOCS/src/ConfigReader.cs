@@ -269,7 +269,7 @@ namespace Calnolix.App.OCS
                 // item. With no such port, the item stays in the palette only.
                 for (int k = 0; k < (((CtrlItem)wvc.ControlObject.ParentItem).MenuList[viewIndex] as System.Collections.ArrayList).Count; k++)
                 {
-                    FuncPort fp = (((CtrlItem)wvc.ControlObject.ParentItem).MenuList[viewIndex] as System.Collections.ArrayList)[k] as FuncPort;
+                    FuncPort fp = (FuncPort)(((CtrlItem)wvc.ControlObject.ParentItem).MenuList[viewIndex] as System.Collections.ArrayList)[k];
                     if (fp.SecNum == mt.Position && fp.Upper == true)
                     {
                         wvc.ControlObject.AddItemFromSave(textControlUp, fp.Coord);
@@ -309,7 +309,7 @@ namespace Calnolix.App.OCS
 
                         for (int k = 0; k < (((CtrlItem)wvc.ControlObject.ParentItem).MenuList[viewIndex] as System.Collections.ArrayList).Count; k++)
                         {
-                            FuncPort fp = (((CtrlItem)wvc.ControlObject.ParentItem).MenuList[viewIndex] as System.Collections.ArrayList)[k] as FuncPort;
+                            FuncPort fp = (FuncPort)(((CtrlItem)wvc.ControlObject.ParentItem).MenuList[viewIndex] as System.Collections.ArrayList)[k];
                             if (fp.SecNum == ms.Position && fp.Upper == true)
                             {
                                 wvc.ControlObject.AddItemFromSave(ui, fp.Coord);
@@ -423,7 +423,7 @@ namespace Calnolix.App.OCS
 
                 for (int k = 0; k < (((CtrlItem)wvc.ControlObject.ParentItem).MenuList[viewIndex] as System.Collections.ArrayList).Count; k++)
                 {
-                    FuncPort fp = (((CtrlItem)wvc.ControlObject.ParentItem).MenuList[viewIndex] as System.Collections.ArrayList)[k] as FuncPort;
+                    FuncPort fp = (FuncPort)(((CtrlItem)wvc.ControlObject.ParentItem).MenuList[viewIndex] as System.Collections.ArrayList)[k];
                     if (fp.SecNum == mt.Position && fp.Upper == true)
                     {
                         wvc.ControlObject.AddItemFromSave(textControlUp, fp.Coord);

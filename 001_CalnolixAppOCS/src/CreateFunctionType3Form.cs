@@ -7,7 +7,6 @@ using System.IO;
 using System.Windows.Forms;
 
 
-using Calnolix.CS.Interop.DataModels;
 
 namespace Calnolix.App.OCS
 {

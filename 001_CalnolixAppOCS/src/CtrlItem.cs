@@ -21,7 +21,7 @@ namespace Calnolix.App.OCS
 		/// </summary>
 		protected byte[] _menuLayout;
 		protected int _numberOfMenus;
-		protected Display _display = null;
+		protected Display _display;
 		protected int _numberOfSymbols = 999;
 		
 		public CtrlItem()

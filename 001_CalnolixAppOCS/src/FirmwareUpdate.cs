@@ -254,7 +254,7 @@ namespace Calnolix.App.OCS
                                         (UInt32)row["ID"],
                                         ((FirmwareVersionDescriptor)row["FirmwareDescriptor"]).ProtectedMemory,
                                         section,
-                                        MemoryFlags.MEMORY_BLOCK1 | MemoryFlags.MEMORY_BLOCK2 | MemoryFlags.MEMORY_BLOCK3 | MemoryFlags.MEMORY_BLOCK4);
+                                        MemoryFlags.EEPROM | MemoryFlags.FLASH0 | MemoryFlags.FLASH1 | MemoryFlags.FLASH2);
                     // Each failed attempt asks the user to cycle power and waits a second before
                     // the next try.
                     if (!result && maxRetries > 1)

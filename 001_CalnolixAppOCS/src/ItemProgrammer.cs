@@ -3,7 +3,7 @@ using System.Collections;
 using System.Threading;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using OCSInterface;
+using Calnolix.Interop;
 
 namespace Calnolix.App.OCS
 {
@@ -851,7 +851,7 @@ namespace Calnolix.App.OCS
             CANInterface.SendOp d = (CANInterface.SendOp)ar.AsyncDelegate;
 
             // Call EndInvoke to retrive ntcan messages ;)
-            CANInterface.CanMsg msg = d.EndInvoke(iftAR);
+            UsbCan.CANMsg msg = d.EndInvoke(iftAR);
 
             //Kontrollera om retursvar stämmer överens med det vi skickat ut
             if (msg.data == CurrentData)

@@ -14,10 +14,10 @@ namespace Calnolix.App.OCS
         /// unreadable, the type initializer throws and no UIItem can be created.
         /// </summary>
         private static Bitmap _connected = new Bitmap(
-            CalnolixSettings.ImgSystemPath + @"\known.png");
+            (CalnolixSettings.ImgSystemPath + @"\known.png").Replace('\\', System.IO.Path.DirectorySeparatorChar));
 
         private static Bitmap _unconnected = new Bitmap(
-            CalnolixSettings.ImgSystemPath + @"\unknown.png");
+            (CalnolixSettings.ImgSystemPath + @"\unknown.png").Replace('\\', System.IO.Path.DirectorySeparatorChar));
 
         #endregion
         
@@ -124,13 +124,13 @@ namespace Calnolix.App.OCS
                     // The drop point is converted from screen coordinates to this control's client
                     // area, then to parent image pixels. The drop is applied only if the valve
                     // accepts it, and then it supplies the target port.
-                    if (((ValveItem)this.ParentItem).DoUnitDrop(item, CalcDropPoint(this.PointToClient(new Point(pe.X, pe.Y)), item), out p))
+                    if (((ValveItem)this.ParentItem).DoUnitDrop(item, CalcDropPoint(this.PointToClient(new Point(pe.X, pe.Y)), item), ref p))
                         this.Add(item, p);
                 }
                 else if ((item.ParentItem.Type.Equals("function")) && (this.Placed == true))
                 {
                     FuncPort fp= new FuncPort();
-                    if (((ValveItem)this.ParentItem).DoFuncDrop(item, CalcDropPoint(this.PointToClient(new Point(pe.X, pe.Y)), item), out fp))
+                    if (((ValveItem)this.ParentItem).DoFuncDrop(item, CalcDropPoint(this.PointToClient(new Point(pe.X, pe.Y)), item), ref fp))
                         this.Add(item, fp);
                 }
             }
@@ -144,7 +144,7 @@ namespace Calnolix.App.OCS
                         // On a controller a new UIItem is placed rather than the dragged one, so
                         // the menu item stays available. An exception from DoFuncDrop is shown to
                         // the user and nothing is placed.
-                        if(((CtrlItem)this.ParentItem).DoFuncDrop(item, CalcDropPoint(this.PointToClient(new Point(pe.X, pe.Y)), item),out fp,(WorkViewCtrl)this.Parent))
+                        if(((CtrlItem)this.ParentItem).DoFuncDrop(item, CalcDropPoint(this.PointToClient(new Point(pe.X, pe.Y)), item),ref fp,(WorkViewCtrl)this.Parent))
                             this.Add(new UIItem(item.ParentItem,true), fp);
                     }
                     catch(Exception e)
@@ -166,13 +166,13 @@ namespace Calnolix.App.OCS
                     // Saved positions are already in parent image pixels, so no screen conversion
                     // is done here. The valve function branch also skips the Placed check that
                     // AddItem makes.
-                    if (((ValveItem)this.ParentItem).DoUnitDrop(item, (pe), out p))
+                    if (((ValveItem)this.ParentItem).DoUnitDrop(item, (pe), ref p))
                         this.Add(item, p);
                 }
                 else if ((item.ParentItem.Type.Equals("function")))
                 {
                     FuncPort fp = new FuncPort();
-                    if (((ValveItem)this.ParentItem).DoFuncDrop(item, (pe), out fp))
+                    if (((ValveItem)this.ParentItem).DoFuncDrop(item, (pe), ref fp))
                         this.Add(item, fp);
                 }
             }
@@ -183,7 +183,7 @@ namespace Calnolix.App.OCS
                     FuncPort fp = new FuncPort();
                     try
                     {
-                        if (((CtrlItem)this.ParentItem).DoFuncDrop(item, (pe), out fp,(WorkViewCtrl)this.Parent))
+                        if (((CtrlItem)this.ParentItem).DoFuncDrop(item, (pe), ref fp,(WorkViewCtrl)this.Parent))
                             this.Add(new UIItem(item.ParentItem,true), fp);
                     }
                     catch (Exception e)
@@ -458,20 +458,20 @@ namespace Calnolix.App.OCS
                 byte[] menulay = ((CtrlItem)this.ParentItem).MenuLayout;
                 int nr = TabPageControl.Instance.tabControl1.SelectedIndex + 1;
 
-                Bitmap imgrot = new Bitmap(CalnolixSettings.ImgPath + @"\Menus\Kryss.bmp");
+                Bitmap imgrot = new Bitmap((CalnolixSettings.ImgPath + @"\Menus\Kryss.bmp").Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 // MenuLayout holds three counts that split the tab numbers into consecutive
                 // ranges: crane menus, extra menus, then on/off menus. A tab past all three ranges
                 // keeps the default image.
                 if (nr <= menulay[0])
-                    imgrot = new Bitmap(CalnolixSettings.ImgPath + @"\Menus\Crane"+nr+".bmp");
+                    imgrot = new Bitmap((CalnolixSettings.ImgPath + @"\Menus\Crane"+nr+".bmp").Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 else if (nr <= (menulay[0] + menulay[1]))
-                    imgrot = new Bitmap(CalnolixSettings.ImgPath + @"\Menus\Extra"+nr+".bmp");
+                    imgrot = new Bitmap((CalnolixSettings.ImgPath + @"\Menus\Extra"+nr+".bmp").Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 else if (nr <= (menulay[0] + menulay[1] + menulay[2]))
                 {
                     // On/off images are numbered from 1 within their own range. With layout
                     // {2,1,3}, tab 5 loads OnOff2.
                     nr = nr - (menulay[0] + menulay[1]);
-                    imgrot = new Bitmap(CalnolixSettings.ImgPath + @"\Menus\OnOff"+nr+".bmp");
+                    imgrot = new Bitmap((CalnolixSettings.ImgPath + @"\Menus\OnOff"+nr+".bmp").Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 }
                 e.Graphics.DrawImage(imgrot, (float)(float)((decimal)disp.MainDisplay.X * scaleFactor) + OffsetX, (float)(float)((decimal)disp.MainDisplay.Y * scaleFactor) + OffsetY, (float)(float)((decimal)disp.MainDisplaySize.Width * scaleFactor), (float)(float)((decimal)disp.MainDisplaySize.Height * scaleFactor));
             }
@@ -915,7 +915,7 @@ namespace Calnolix.App.OCS
             // raised.
             AsyncResult ar = (AsyncResult)iftAR;
             CANInterface.SendOp s = (CANInterface.SendOp)ar.AsyncDelegate;
-            CANInterface.TransmitReturnArg ret = s.EndInvoke(iftAR);
+            Calnolix.Interop.UsbCan.CANMsg ret = s.EndInvoke(iftAR);
         }
         
         #endregion

@@ -115,7 +115,7 @@ namespace Calnolix.App.OCS
                     xmlReader.ReadToFollowing("name");
                     Name = xmlReader.ReadElementContentAsString(); //name of device
                     xmlReader.ReadToFollowing("img");
-                    Img = Image.FromFile(CalnolixSettings.ImgValvePath + xmlReader.ReadElementContentAsString());
+                    Img = Image.FromFile((CalnolixSettings.ImgValvePath + xmlReader.ReadElementContentAsString()).Replace('\\', Path.DirectorySeparatorChar));
                     xmlReader.ReadToFollowing("a_side_up");
                     // Only the exact text "True" gives true, and "true" or any other value gives
                     // false.
@@ -204,7 +204,7 @@ namespace Calnolix.App.OCS
                     reader.ReadToFollowing("img");
                     // A missing image file throws and ends the function load, keeping the
                     // functions read so far.
-                    xfd.Img = Image.FromFile(CalnolixSettings.ImgFunctionPath + reader.ReadElementContentAsString());
+                    xfd.Img = Image.FromFile((CalnolixSettings.ImgFunctionPath + reader.ReadElementContentAsString()).Replace('\\', Path.DirectorySeparatorChar));
                     reader.ReadToFollowing("reverse");
                     xfd.Reverse = reader.ReadElementContentAsString();
 
@@ -260,7 +260,7 @@ namespace Calnolix.App.OCS
             // always load an image.
             if (!reader.IsEmptyElement)
             {
-                pxdd.Img = Image.FromFile(CalnolixSettings.ImgPath + reader.ReadElementContentAsString());
+                pxdd.Img = Image.FromFile((CalnolixSettings.ImgPath + reader.ReadElementContentAsString()).Replace('\\', Path.DirectorySeparatorChar));
             }
             // Firmware, commands and serial are searched forward from the current position, so
             // they must follow the device's own elements in this order.
@@ -282,7 +282,7 @@ namespace Calnolix.App.OCS
             reader.ReadToFollowing("name");
             xud.Name = reader.ReadElementContentAsString();
             reader.ReadToFollowing("img");
-            xud.Img = Image.FromFile(CalnolixSettings.ImgUnitPath + reader.ReadElementContentAsString());
+            xud.Img = Image.FromFile((CalnolixSettings.ImgUnitPath + reader.ReadElementContentAsString()).Replace('\\', Path.DirectorySeparatorChar));
             reader.ReadToFollowing("gui");
             // An empty gui element leaves Ports at 0 and Center at (0,0).
             if (!reader.IsEmptyElement)
@@ -314,7 +314,7 @@ namespace Calnolix.App.OCS
             reader.ReadToFollowing("name");
             xtd.Name = reader.ReadElementContentAsString();
             reader.ReadToFollowing("img");
-            xtd.Img = Image.FromFile(CalnolixSettings.ImgControlPath + reader.ReadElementContentAsString());
+            xtd.Img = Image.FromFile((CalnolixSettings.ImgControlPath + reader.ReadElementContentAsString()).Replace('\\', Path.DirectorySeparatorChar));
             reader.ReadToFollowing("gui");
             if (!reader.IsEmptyElement)
             {

@@ -1,4 +1,4 @@
-namespace Calnolix.App.MIVENIX
+namespace Calnolix.App.OCS
 {
     partial class AddDAForm
     {

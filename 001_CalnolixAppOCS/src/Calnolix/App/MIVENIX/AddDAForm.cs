@@ -1,8 +1,8 @@
 using System;
 using System.Windows.Forms;
-using Calnolix.App.MIVENIX.DA26;
+using Calnolix.App.OCS.DA26;
 
-namespace Calnolix.App.MIVENIX
+namespace Calnolix.App.OCS
 {
     public partial class AddDAForm : Form //Form used when adding a DA
     {
@@ -82,7 +82,7 @@ namespace Calnolix.App.MIVENIX
             {
                 textBox1.Text = "DA26";
                 this.groupBox1.Text = "DA26";
-                this.pictureBox1.BackgroundImage = global::Calnolix.App.MIVENIX.Properties.Resources.DA26F;
+                this.pictureBox1.BackgroundImage = global::Calnolix.App.OCS.Properties.Resources.DA26F;
             }
             else
             {

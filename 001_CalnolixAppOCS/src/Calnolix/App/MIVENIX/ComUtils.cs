@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 using CANMsg = Calnolix.Interop.UsbCan.CANMsg;
 
 
-namespace Calnolix.App.MIVENIX
+namespace Calnolix.App.OCS
 {
     /*
      * Revision=AA.BB
@@ -18,6 +18,33 @@ namespace Calnolix.App.MIVENIX
     {
         public uint major;
         public uint minor;
+
+        // Ordered by major, then minor.
+        public static bool operator <(Revision a, Revision b)
+        {
+            return a.major < b.major || (a.major == b.major && a.minor < b.minor);
+        }
+
+        public static bool operator >(Revision a, Revision b)
+        {
+            return b < a;
+        }
+
+        public static bool operator <=(Revision a, Revision b)
+        {
+            return !(b < a);
+        }
+
+        public static bool operator >=(Revision a, Revision b)
+        {
+            return !(a < b);
+        }
+
+        // The R01.22 form that ConvertToRevision reads.
+        public override string ToString()
+        {
+            return "R" + major.ToString("00") + "." + minor.ToString("00");
+        }
     }
 
     /// <summary>

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 
-namespace Calnolix.App.MIVENIX
+namespace Calnolix.App.OCS
 {
     /// <summary>
     /// Builds model items from XML descriptors, registers them with ItemSupervisor and adds a
