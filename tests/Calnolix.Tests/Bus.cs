@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -23,7 +25,49 @@ namespace Calnolix.Tests
 
         public void Rx(params string[] lines)
         {
-            File.AppendAllText(Path.Combine(Dir, "rx"), string.Join("\n", lines) + "\n");
+            if (lines.Length > 0)
+                File.AppendAllText(Path.Combine(Dir, "rx"), string.Join("\n", lines) + "\n");
+        }
+
+        /// <summary>
+        /// Plays a node that answers: once the program has sent the request line (the next one
+        /// still waiting, in the order given), the replies are appended to rx.
+        /// </summary>
+        public void Reply(string request, params string[] replies)
+        {
+            lock (script)
+            {
+                script.Enqueue(new KeyValuePair<string, string[]>(request, replies));
+                if (player == null)
+                {
+                    player = new Thread(Play) { IsBackground = true };
+                    player.Start();
+                }
+            }
+        }
+
+        private readonly Queue<KeyValuePair<string, string[]>> script = new Queue<KeyValuePair<string, string[]>>();
+        private Thread player;
+
+        private void Play()
+        {
+            int seen = 0;
+            while (Environment.GetEnvironmentVariable("CANLIB_STUB_DIR") == Dir)
+            {
+                string path = Path.Combine(Dir, "tx");
+                string text = File.Exists(path) ? File.ReadAllText(path) : "";
+                // Only whole lines count; the last one may still be being written.
+                string[] tx = text.Substring(0, text.LastIndexOf('\n') + 1).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                for (; seen < tx.Length; seen++)
+                {
+                    lock (script)
+                    {
+                        if (script.Count > 0 && script.Peek().Key == tx[seen])
+                            Rx(script.Dequeue().Value);
+                    }
+                }
+                Thread.Sleep(5);
+            }
         }
 
         public string[] Tx()
