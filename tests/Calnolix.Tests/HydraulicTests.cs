@@ -81,6 +81,7 @@ namespace Calnolix.Tests
             Assert.False(DA26Config.SearchDA26());
             bus.Rx("2800180 4 0");
             Assert.True(DA26Config.SearchDA26());
+            Assert.NotNull(Project.Field<PictureBox>(new DA26Config(), "pictureBox1").BackgroundImage);
             Assert.Equal(new[] { "102 2 0", "102 2 0" }, bus.Tx());
         }
 
