@@ -54,7 +54,8 @@ namespace Calnolix.Tests
 
         public static object Call(object target, string method, params object[] args)
         {
-            return target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, args);
+            System.Type type = target as System.Type ?? target.GetType();
+            return type.GetMethod(method, BindingFlags.Static | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target is System.Type ? null : target, args);
         }
 
         public static T Field<T>(object target, string name)
