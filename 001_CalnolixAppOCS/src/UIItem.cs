@@ -304,6 +304,11 @@ namespace Calnolix.App.OCS
         {
             base.OnPaint(e);
 
+            // Mono paints a control while it moves between parents, when it has none; the
+            // painting below reads the parent, and nothing shows without one.
+            if (this.Parent == null)
+                return;
+
             e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             
             if (ParentItem.GetType().Equals(typeof(ValveItem)))
