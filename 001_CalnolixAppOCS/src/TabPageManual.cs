@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows.Forms;
 
 namespace Calnolix.App.OCS
@@ -7,16 +8,18 @@ namespace Calnolix.App.OCS
     /// </summary>
     class TabPageManual : TabPage
     {
-        private RichTextBox rtbManual;
+        private TextBox tBoxManual;
 
         public TabPageManual()
         {
-            this.rtbManual = new RichTextBox();
-            this.rtbManual.Dock = DockStyle.Fill;
-            this.rtbManual.ReadOnly = true;
-            this.Controls.Add(this.rtbManual);
+            this.tBoxManual = new TextBox();
+            this.tBoxManual.Dock = DockStyle.Fill;
+            this.tBoxManual.Multiline = true;
+            this.tBoxManual.ReadOnly = true;
+            this.tBoxManual.ScrollBars = ScrollBars.Vertical;
+            this.Controls.Add(this.tBoxManual);
             this.Text = SingletonTranslator.Instance.translate("TabPageManual.Text");
-            this.rtbManual.LoadFile(CalnolixSettings.DocPath + "\\manual.rtf");
+            this.tBoxManual.Text = File.ReadAllText(CalnolixSettings.DocPath + "\\manual.txt").Replace("\n", "\r\n");
         }
     }
 }

@@ -42,7 +42,7 @@ namespace Calnolix.Tests
                 Assert.Same(TabPageHydraulic.Instance, tabs.TabPages[1]);
                 Assert.Equal("Arkiv", Project.Field<ToolStripMenuItem>(window, "fileToolStripMenuItem").Text);
                 Assert.Equal("Spara som...", Project.Field<ToolStripMenuItem>(window, "saveAsToolStripMenuItem").Text);
-                Assert.StartsWith("User manual", tabs.TabPages[4].Controls[0].Text);
+                Assert.StartsWith("USER MANUAL", tabs.TabPages[4].Controls[0].Text);
                 window.Dispose();
             }
             finally
