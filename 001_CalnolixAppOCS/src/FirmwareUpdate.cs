@@ -100,7 +100,7 @@ namespace Calnolix.App.OCS
 
                 // These three types get no ID request. Displays are added below, and only once a
                 // matching RC unit has set displayType.
-                if (!type.Type.Equals("RC_6F(old)") && !type.Type.Equals("Disp_6F") && !type.Type.Equals("Disp_8F"))
+                if (!type.Type.Equals("RC_6F(old)") && !type.Type.Equals("Display_6F") && !type.Type.Equals("Display_8F"))
                 {
                     //Send id request
                     SendIdRequest(type);

@@ -37,7 +37,8 @@ namespace Calnolix.Tests
         {
             lock (script)
             {
-                script.Enqueue(new KeyValuePair<string, string[]>(request, replies));
+                if (request != null)
+                    script.Enqueue(new KeyValuePair<string, string[]>(request, replies));
                 if (player == null)
                 {
                     player = new Thread(Play) { IsBackground = true };
@@ -46,7 +47,18 @@ namespace Calnolix.Tests
             }
         }
 
+        /// <summary>
+        /// Plays a node that answers every frame the script does not: node gets each line sent
+        /// and gives the lines to append to rx, or null.
+        /// </summary>
+        public void Answer(Func<string, string[]> node)
+        {
+            this.node = node;
+            Reply(null);
+        }
+
         private readonly Queue<KeyValuePair<string, string[]>> script = new Queue<KeyValuePair<string, string[]>>();
+        private Func<string, string[]> node;
         private Thread player;
 
         private void Play()
@@ -64,6 +76,8 @@ namespace Calnolix.Tests
                     {
                         if (script.Count > 0 && script.Peek().Key == tx[seen])
                             Rx(script.Dequeue().Value);
+                        else if (node != null)
+                            Rx(node(tx[seen]) ?? new string[0]);
                     }
                 }
                 Thread.Sleep(5);

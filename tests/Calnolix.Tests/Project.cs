@@ -17,6 +17,7 @@ namespace Calnolix.Tests
         {
             if (!loaded)
             {
+                PluginManager.LoadPlugins(CalnolixSettings.PluginPath);
                 SingletonTranslator.Instance.readDictionary(CalnolixSettings.DictionaryFile);
                 SingletonTranslator.Instance.setLanguage("english");
                 ItemRegistry.Instance.PopulateLists();
