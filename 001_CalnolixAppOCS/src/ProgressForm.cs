@@ -16,6 +16,17 @@ namespace Calnolix.App.OCS
             InitializeComponent();
         }
 
+        /// <summary>
+        /// The window is made before the form turns visible, so the worker, which starts once it
+        /// is visible, can always invoke on it; showing the form again makes it anew.
+        /// </summary>
+        protected override void SetVisibleCore(bool value)
+        {
+            if (value && !IsHandleCreated)
+                CreateHandle();
+            base.SetVisibleCore(value);
+        }
+
         public string Header
         {
             set
