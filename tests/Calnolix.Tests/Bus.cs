@@ -41,6 +41,8 @@ namespace Calnolix.Tests
                     script.Enqueue(new KeyValuePair<string, string[]>(request, replies));
                 if (player == null)
                 {
+                    // Only what is sent from now on is answered.
+                    seen = Tx().Length;
                     player = new Thread(Play) { IsBackground = true };
                     player.Start();
                 }
@@ -61,9 +63,10 @@ namespace Calnolix.Tests
         private Func<string, string[]> node;
         private Thread player;
 
+        private int seen;
+
         private void Play()
         {
-            int seen = 0;
             while (Environment.GetEnvironmentVariable("CANLIB_STUB_DIR") == Dir)
             {
                 string path = Path.Combine(Dir, "tx");

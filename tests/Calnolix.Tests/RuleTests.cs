@@ -35,14 +35,23 @@ namespace Calnolix.Tests
             return p is Port ? ((Port)p).Coord : ((FuncPort)p).Coord;
         }
 
-        [Fact]
-        public void UnitsFitTheValveRowsOrAreRefused()
+        /// <summary>
+        /// A new project with a control and a four-section valve without functions on its page.
+        /// </summary>
+        static UIItem PlacedValve()
         {
             Project.New();
             Project.Control("RC_8F", 2, 1, 2);
             UIItem valve;
             new ItemHandler(ItemRegistry.Instance.GetValveDescriptor("V4-200"), "V4", Page.menuContainerValves.flpBody, out valve, false);
             ((WorkView)Page.tabControl1.Controls[0]).PlaceValve(valve);
+            return valve;
+        }
+
+        [Fact]
+        public void UnitsFitTheValveRowsOrAreRefused()
+        {
+            UIItem valve = PlacedValve();
             ValveItem v = (ValveItem)valve.ParentItem;
             UIItem first = Unit("DA13"), second = Unit("DA13");
 
@@ -67,11 +76,7 @@ namespace Calnolix.Tests
         [Fact]
         public void FunctionOnAValveTakesItsReverseAlong()
         {
-            Project.New();
-            Project.Control("RC_8F", 2, 1, 2);
-            UIItem valve;
-            new ItemHandler(ItemRegistry.Instance.GetValveDescriptor("V4-200"), "V4", Page.menuContainerValves.flpBody, out valve, false);
-            ((WorkView)Page.tabControl1.Controls[0]).PlaceValve(valve);
+            UIItem valve = PlacedValve();
             ValveItem v = (ValveItem)valve.ParentItem;
             UIItem slew = Project.InMenu(Page.menuContainerFunctions, "F003");
 
