@@ -579,14 +579,15 @@ namespace Calnolix.App.OCS
         {
             DataGridView gridView = (DataGridView)sender;
 
-            if( PrevRow.Equals(gridView.Rows[e.RowIndex].Cells["ID"].Value) )
+            if( Equals(PrevRow, gridView.Rows[e.RowIndex].Cells["ID"].Value) )
                 return;
 
             // previous row; LED off
             this.LEDOff(Convert.ToUInt32(PrevRow));
             // if row is of Gauge type; LED on
-            if (gridView.Rows[e.RowIndex].Cells[0].Value.Equals("DA13") ||
-                gridView.Rows[e.RowIndex].Cells[0].Value.Equals("DA14"))
+            // A row is entered before its values are set, and the new row has none.
+            if ("DA13".Equals(gridView.Rows[e.RowIndex].Cells[0].Value) ||
+                "DA14".Equals(gridView.Rows[e.RowIndex].Cells[0].Value))
             {
                 this.LEDOn(Convert.ToUInt32(gridView.Rows[e.RowIndex].Cells["ID"].Value));
             }

@@ -158,6 +158,9 @@ namespace Calnolix.Tests
             Project.Call(log, "GridView_RowLeave", grid, new DataGridViewCellEventArgs(0, 0));
             Project.Call(log, "GridView_RowEnter", grid, new DataGridViewCellEventArgs(0, 1));
             Assert.Equal(new[] { "600081 4 1 FF", "600101 4 1 FE" }, bus.Tx().Skip(1));
+            // A shown grid enters a row before its values are set.
+            grid.Rows.Add();
+            Project.Call(log, "GridView_RowEnter", grid, new DataGridViewCellEventArgs(0, 2));
 
             Project.Click(log, "btnClrError_Click");
             Assert.Equal("481 1 0", bus.Tx().Last());
