@@ -131,5 +131,32 @@ namespace Calnolix.Tests
             Assert.Equal("600100 4 1 FF", bus.Tx().Last());
             Assert.Equal("0", ((UnitItem)connected.ParentItem).DAType);
         }
+
+        [Fact]
+        public void FoundUnitDroppedOnAPlacedOneGivesItsIdentity()
+        {
+            Project.New();
+            Project.Control("RC_8F", 2, 1, 2);
+            UIItem valve = AddValve("V4-200");
+            ((WorkView)Page.tabControl1.Controls[0]).PlaceValve(valve);
+            new ItemHandler(ItemRegistry.Instance.GetUnitDescriptor("DA13"), "Placed", Page.menuContainerUnits.flpBody, 0);
+            UIItem placed = (UIItem)Page.menuContainerUnits.flpBody.Controls[0];
+            valve.AddItemFromSave(placed, ((Port)((ValveItem)valve.ParentItem).PortList[0]).Coord);
+            new ItemHandler(ItemRegistry.Instance.GetUnitDescriptor("DA13"), "Found", Page.menuContainerUnits.flpBody, 0x180102, 2);
+            UIItem found = (UIItem)Page.menuContainerUnits.flpBody.Controls[0];
+
+            DragEventArgs drop = new DragEventArgs(new DataObject(found), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move);
+            Project.Call(placed, "item_DragEnter", placed, drop);
+            Assert.Equal(DragDropEffects.Move, drop.Effect);
+            Project.Call(placed, "item_DragDrop", placed, drop);
+
+            UnitItem unit = (UnitItem)placed.ParentItem;
+            Assert.True(unit.Connected);
+            Assert.Equal(0x180102u, unit.CanID);
+            Assert.Equal(2, unit.SerialNumber);
+            Assert.Equal("Placed", unit.Name);
+            Assert.True(found.IsDisposed);
+            Assert.Same(unit, Assert.Single(ItemSupervisor.Instance.UnitList.Cast<UnitItem>()));
+        }
     }
 }
