@@ -101,7 +101,13 @@ namespace canlibCLSNET
             {
                 line.Append(' ').Append(msg[i].ToString("X2"));
             }
-            File.AppendAllText(Path.Combine(dir, "tx"), line.ToString() + "\n");
+            line.Append('\n');
+            // Shared, so that a node reading tx at the same moment does not make the frame fail.
+            using (FileStream fs = new FileStream(Path.Combine(dir, "tx"), FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+            {
+                byte[] bytes = Encoding.ASCII.GetBytes(line.ToString());
+                fs.Write(bytes, 0, bytes.Length);
+            }
             return canStatus.canOK;
         }
 

@@ -26,7 +26,9 @@ namespace Calnolix.Tests
         public void Rx(params string[] lines)
         {
             if (lines.Length > 0)
-                File.AppendAllText(Path.Combine(Dir, "rx"), string.Join("\n", lines) + "\n");
+                using (FileStream fs = new FileStream(Path.Combine(Dir, "rx"), FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                using (StreamWriter w = new StreamWriter(fs))
+                    w.Write(string.Join("\n", lines) + "\n");
         }
 
         /// <summary>
@@ -69,8 +71,7 @@ namespace Calnolix.Tests
         {
             while (Environment.GetEnvironmentVariable("CANLIB_STUB_DIR") == Dir)
             {
-                string path = Path.Combine(Dir, "tx");
-                string text = File.Exists(path) ? File.ReadAllText(path) : "";
+                string text = Read("tx");
                 // Only whole lines count; the last one may still be being written.
                 string[] tx = text.Substring(0, text.LastIndexOf('\n') + 1).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 for (; seen < tx.Length; seen++)
@@ -89,8 +90,18 @@ namespace Calnolix.Tests
 
         public string[] Tx()
         {
-            string path = Path.Combine(Dir, "tx");
-            return File.Exists(path) ? File.ReadAllLines(path) : new string[0];
+            return Read("tx").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        // The program may be writing the file: it is read without locking the writer out.
+        private string Read(string name)
+        {
+            string path = Path.Combine(Dir, name);
+            if (!File.Exists(path))
+                return "";
+            using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (StreamReader r = new StreamReader(fs))
+                return r.ReadToEnd();
         }
     }
 }
