@@ -78,6 +78,9 @@ namespace Calnolix.App.OCS
             string[] groups = { "TabPageControl.wvc.Text.Crane", "TabPageControl.wvc.Text.Extra", "TabPageControl.wvc.Text.On-Off" };
 
             ClearAll();
+            // A new control starts from the function library alone, in both function menus.
+            ItemSupervisor.Instance.FunctionList.Clear();
+            TabPageHydraulic.Instance.menuContainerFunctions.flpBody.Controls.Clear();
             int menuNr = 1;
             for (int group = 0; group < groups.Length; group++)
             {
@@ -120,7 +123,10 @@ namespace Calnolix.App.OCS
         #region Helper
         public void ClearAll()
         {
-            tabControl1.Controls.Clear();
+            // The menu pages go for good: a page only taken out of tabControl1 is still painted
+            // with no menu selected. Disposing a page takes it out.
+            while (tabControl1.TabCount > 0)
+                tabControl1.TabPages[0].Dispose();
             menuContainerFunctions.flpBody.Controls.Clear();
             propertiesWindow1.SelectedItem = null;
 

@@ -39,6 +39,45 @@ namespace Calnolix.Tests
             Assert.Equal(new[] { "700 2 1 FE", "700 2 1 06", "700 2 1 FF", "700 2 1 FE", "700 2 1 41", "700 2 1 FF" }, bus.Tx());
         }
 
+        static string[] Models(MenuContainer menu)
+        {
+            return menu.flpBody.Controls.Cast<UIItem>().Select(u => u.ParentItem.Model).ToArray();
+        }
+
+        [Fact]
+        public void FindingAgainStartsFromTheFunctionLibrary()
+        {
+            Bus bus = Project.New();
+            bus.Rx(Rc8fWith212);
+            Project.Click(Page, "btnFindControl_Click");
+            string[] hydraulic = Models(TabPageHydraulic.Instance.menuContainerFunctions);
+            int functions = ItemSupervisor.Instance.FunctionList.Count;
+
+            bus.Rx(Rc8fWith212);
+            Project.Click(Page, "btnFindControl_Click");
+
+            Assert.Equal(hydraulic, Models(TabPageHydraulic.Instance.menuContainerFunctions));
+            Assert.Equal(8, Page.menuContainerFunctions.flpBody.Controls.Count);
+            Assert.Equal(functions, ItemSupervisor.Instance.FunctionList.Count);
+        }
+
+        [Fact]
+        public void NewAfterFindDisposesTheMenus()
+        {
+            Bus bus = Project.New();
+            bus.Rx(Rc8fWith212);
+            Project.Click(Page, "btnFindControl_Click");
+            WorkViewCtrl crane = (WorkViewCtrl)Page.tabControl1.Controls[0];
+            MainWindow window = new MainWindow(null);
+
+            Project.Call(window, "NewProject");
+
+            Assert.True(crane.IsDisposed);
+            Assert.True(crane.ControlObject.IsDisposed);
+            Assert.Empty(Page.tabControl1.Controls);
+            window.Dispose();
+        }
+
         // A menu's two symbol words: flags and positions 1-4, then positions 5-8 all empty.
         static void Menu(Bus bus, string menu, string first)
         {
