@@ -30,11 +30,23 @@ namespace Calnolix.App.OCS
             // Removed first, so an item that comes back to a menu is not registered twice.
             item.MouseClick -= item_MouseClick;
             item.MouseClick += item_MouseClick;
+            item.DragDrop -= item_DragDrop;
+            item.DragDrop += item_DragDrop;
         }
 
         private void item_MouseClick(object sender, MouseEventArgs e)
         {
             SelectedItem = (UIItem)sender;
+        }
+
+        /// <summary>
+        /// Runs after the item's own drop: a found unit dropped on the selected one has given it
+        /// new values, which the grid reads again.
+        /// </summary>
+        private void item_DragDrop(object sender, DragEventArgs e)
+        {
+            if (sender == _selectedItem)
+                propertyGrid.Refresh();
         }
 
         /// <summary>

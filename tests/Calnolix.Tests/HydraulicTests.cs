@@ -75,14 +75,22 @@ namespace Calnolix.Tests
         }
 
         [Fact]
-        public void SearchFindsTheDA26()
+        public void SearchFindsTheDA26AndEachEntryAsksAgain()
         {
             Bus bus = Project.New();
             Assert.False(DA26Config.SearchDA26());
             bus.Rx("2800180 4 0");
             Assert.True(DA26Config.SearchDA26());
-            Assert.NotNull(Project.Field<PictureBox>(new DA26Config(), "pictureBox1").BackgroundImage);
-            Assert.Equal(new[] { "102 2 0", "102 2 0" }, bus.Tx());
+            DA26Config found = new DA26Config();
+            Assert.NotNull(Project.Field<PictureBox>(found, "pictureBox1").BackgroundImage);
+            Project.Call(found, "DA26Config_Load", null, System.EventArgs.Empty);
+            Assert.StartsWith("CAN ID: ", Project.Field<Label>(found, "lblUnit").Text);
+
+            // The DA26 has stopped answering: a later entry asks again and tells so.
+            DA26Config gone = new DA26Config();
+            Project.Call(gone, "DA26Config_Load", null, System.EventArgs.Empty);
+            Assert.Equal("No DA26 answers on the bus.", Project.Field<Label>(gone, "lblUnit").Text);
+            Assert.Equal(new[] { "102 2 0", "102 2 0", "102 2 0" }, bus.Tx().Where(f => f == "102 2 0"));
         }
 
         [Fact]

@@ -58,6 +58,8 @@ namespace Calnolix.App.OCS.DA26
             lblUnit.Text = "CAN ID: " + foundId.ToString("X6") + "\n"
                 + SingletonTranslator.Instance.translate("FirmwareUpdate.DeviceTable.SerialNumber") + ": " + foundSerial + "\n"
                 + SingletonTranslator.Instance.translate("DA26Config.Type") + ": " + (type == 0xFF ? "NA" : type.ToString());
+            // A search's answer is shown once: the next entry asks the bus again.
+            foundId = 0;
         }
 
         private void btnClose_Click(object sender, EventArgs e)
