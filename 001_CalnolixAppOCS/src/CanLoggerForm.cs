@@ -144,13 +144,12 @@ namespace Calnolix.App.OCS
         }
         private void LoggWorker()
         {
+            // The counts last as long as the logger runs, over every pass of the outer loop.
+            int count = 0;
+            int totalCount = 0;
             while (true)
             {
                 CANMsg temp = new CANMsg();
-                // The counters are reset on each pass of the outer loop, so the running total
-                // starts again from 0 each time the receive queue empties.
-                int count = 0;
-                int totalCount = 0;
                 // Receive is polled without blocking. When it returns 0 the inner loop ends, and
                 // the outer loop polls again at once, so the thread spins until it is aborted.
                 while (CANInterface.Instance.Receive(out temp, 0u, 0u, 0) > 0)
@@ -160,16 +159,16 @@ namespace Calnolix.App.OCS
                     {
 	                    String[] arr1 = new String[]{String.Format("{0:X}",temp.id),temp.len.ToString(),String.Format("{0:X2}",temp.data), DateTime.Now.ToLongTimeString() + ":" + temp.timestamp};
 	                    AddRow(arr1);
-                        // The label is refreshed on every ninth stored message. The count then
-                        // restarts at 0, and the increment below takes it to 1.
+                        // The label is refreshed with the lines written on every eighth stored
+                        // message.
+                        count++;
                         if (count > 7)
                         {
                             totalCount = totalCount + count;
                             SetLogSize("Log File Size: " + totalCount + " Lines");
                             count = 0;
-                            if (count > 200000) StopLogger();
+                            if (totalCount > 200000) StopLogger();
                         }
-                        count++;
                     }
                 }
             }

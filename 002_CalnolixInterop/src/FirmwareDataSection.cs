@@ -5,8 +5,8 @@ namespace Calnolix.Interop
     using System.Collections.Generic;
  
     /// <summary>
-    /// Stores the section's data as 64-bit words of up to 16 hex characters, taken from the front
-    /// of each record. Size counts bytes, not words.
+    /// Stores the section's data as 64-bit words of up to 16 hex characters, in address order:
+    /// every word but the section's last holds 8 bytes. Size counts bytes, not words.
     /// </summary>
     public class FirmwareDataSection
     {
@@ -41,8 +41,17 @@ namespace Calnolix.Interop
             
             while (str.Length > 1)
             {
+                // A short last word, the tail of the record before, is filled up first.
+                int fill = (int)(8 - this.size % 8) % 8;
+                if (fill > 0)
+                {
+                    fill = Math.Min(fill, str.Length / 2);
+                    this.data[this.data.Count - 1] = (this.data[this.data.Count - 1] << (8 * fill)) | Convert.ToUInt64(str.Substring(0, 2 * fill), 0x10);
+                    str = str.Remove(0, 2 * fill);
+                    this.size += (uint)fill;
+                }
                 // Each full 16-character chunk becomes one word of 8 bytes.
-                if (str.Length >= 0x10)
+                else if (str.Length >= 0x10)
                 {
                     this.data.Add(Convert.ToUInt64(str.Substring(0, 0x10), 0x10));
                     str = str.Remove(0, 0x10);
@@ -51,8 +60,8 @@ namespace Calnolix.Interop
                 else
                 {
                     // A shorter tail becomes a word of its own, right-aligned in the low bits. For
-                    // example "ABCD" gives 0xABCD and adds 2 to Size. Records are never packed
-                    // together, so a 20-byte record gives three words.
+                    // example "ABCD" gives 0xABCD and adds 2 to Size, so a 20-byte record gives
+                    // three words, and the next record of the section fills the third one up.
                     this.data.Add(Convert.ToUInt64(str.Substring(0, str.Length), 0x10));
                     this.size += (uint)(str.Length / 2);
                     str = str.Remove(0, str.Length);

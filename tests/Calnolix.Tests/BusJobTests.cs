@@ -130,6 +130,9 @@ namespace Calnolix.Tests
             Project.Click(form, "btnStart_Click");
             bus.Rx("703 2 2 86 06", "2800080 4 1 FE");
             Thread.Sleep(1500);
+            // Fourteen more frames after the queue has run empty: the label counts all 16.
+            bus.Rx(Enumerable.Repeat("2800080 4 1 FE", 14).ToArray());
+            Thread.Sleep(1500);
             Project.Click(form, "btnStop_Click");
 
             FileEncryption fe = new FileEncryption(CalnolixSettings.Secure64BitKey);
@@ -141,6 +144,7 @@ namespace Calnolix.Tests
             Assert.StartsWith("E0600000\t2\t8606\t", rows[1]);
             Assert.StartsWith("14180100\t1\tFE\t", rows[2]);
             Assert.Equal("Stopped", form.LoggerStatus);
+            Assert.Equal("Log File Size: 16 Lines", form.LoggerSize);
         }
 
         [Fact]

@@ -30,13 +30,13 @@ namespace Calnolix.Tests
             return new[] { echo.ToString("X") + " 4 " + string.Join(" ", f.Skip(2)) };
         }
 
-        static FirmwareDataContainer ReadFirmware()
+        static FirmwareDataContainer ReadFirmware(string file = null)
         {
             FirmwareDataContainer data = new FirmwareDataContainer();
             List<MemorySection> map = null;
             FileEncryption fe = new FileEncryption(CalnolixSettings.Secure64BitKey);
             using (XmlReader reader = XmlReader.Create(fe.GetDecryptionStream(CalnolixSettings.MemMapFile)))
-                new Reads19().ReadS19(ref data, ref map, CalnolixSettings.S19Path + "\\DA13_R0110.s19", "S12C_64", reader);
+                new Reads19().ReadS19(ref data, ref map, file ?? CalnolixSettings.S19Path + "\\DA13_R0110.s19", "S12C_64", reader);
             return data;
         }
 
@@ -70,6 +70,31 @@ namespace Calnolix.Tests
             Assert.Equal(100, status.Last().Percentage);
             Assert.Equal(Status.Success, status.Last().Status);
             Assert.Equal(status.Select(s => s.Percentage).OrderBy(p => p), status.Select(s => s.Percentage));
+        }
+
+        [Fact]
+        public void PluginSendsEachByteAtItsAddressWhateverTheRecordLengths()
+        {
+            Bus bus = Project.New();
+            bus.Answer(line => Bootloader(line));
+            // A 6-byte EEPROM record, a 20-byte flash record and 16 bytes straight after it.
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllLines(file, new[] {
+                "S1090400202122232425" + "00",
+                "S117D000404142434445464748494A4B4C4D4E4F50515253" + "00",
+                "S113D014606162636465666768696A6B6C6D6E6F" + "00" });
+
+            Assert.True(PluginManager.GetProgrammer("S12C").Start(ReadFirmware(file), 0x180100, new List<MemBlock>(), null,
+                MemoryFlags.EEPROM | MemoryFlags.FLASH0));
+
+            Assert.Equal(new[] {
+                "8000080 4 0",
+                "9C00080 4 6 04 00 20 21 22 23", "9C00080 4 4 04 04 24 25",
+                "8400080 4 8 00 00 D0 00 00 00 D0 23",
+                "8800080 4 8 40 41 42 43 44 45 46 47", "8800080 4 8 48 49 4A 4B 4C 4D 4E 4F",
+                "8800080 4 8 50 51 52 53 60 61 62 63", "8800080 4 8 64 65 66 67 68 69 6A 6B",
+                "8800080 4 4 6C 6D 6E 6F",
+                "CC00080 4 0" }, bus.Tx().Where(l => !l.StartsWith("8C") && !l.StartsWith("A0")));
         }
 
         [Fact]

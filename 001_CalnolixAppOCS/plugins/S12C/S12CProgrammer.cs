@@ -6,7 +6,7 @@
 //                                           answered on FLASH_ERASE_ECHO_PROT
 //   FLASH_WRITE_PROT, 8 data bytes          write them at the write address, which moves on,
 //                                           answered on FLASH_WRITE_ECHO_PROT
-//   EEPROM_WRITE_PROT, address (2) and 4 data bytes, answered on EEPROM_WRITE_ECHO_PROT
+//   EEPROM_WRITE_PROT, address (2) and up to 4 data bytes, answered on EEPROM_WRITE_ECHO_PROT
 //   END_PROG_MODE_PROT, no data             leave programming mode, answered on
 //                                           END_PROG_MODE_ECHO_PROT
 // Flash is written in 8-byte words from each section's start; a word that touches a protected
@@ -68,8 +68,10 @@ namespace Calnolix.Programmer.S12C
                 int length = (int)Math.Min(8, section.Size - offset);
                 for (int half = 0; half < length; half += 4)
                 {
-                    ulong data = ((ulong)((section.StartAddr + offset + (uint)half) & 0xFFFF) << 32) | ((word >> (8 * Math.Max(0, length - half - 4))) & 0xFFFFFFFF);
-                    if (!Send(Command.EEPROM_WRITE_PROT, Command.EEPROM_WRITE_ECHO_PROT, data, 6))
+                    int count = Math.Min(4, length - half);
+                    ulong bytes = (word >> (8 * (length - half - count))) & (0xFFFFFFFFUL >> (8 * (4 - count)));
+                    ulong data = ((ulong)((section.StartAddr + offset + (uint)half) & 0xFFFF) << (8 * count)) | bytes;
+                    if (!Send(Command.EEPROM_WRITE_PROT, Command.EEPROM_WRITE_ECHO_PROT, data, (byte)(2 + count)))
                         return false;
                 }
                 Progress(length);
