@@ -77,9 +77,11 @@ namespace Calnolix.Interop
                 {
                     throw new Exception("Unable to open CAN-port, Error code: " + status.ToString());
                 }
-                // The result of canBusOn is not checked, so going bus-on can fail without any
-                // error being reported.
-                Canlib.canBusOn(this.iCanHandle);
+                status = Canlib.canBusOn(this.iCanHandle);
+                if (status != Canlib.canStatus.canOK)
+                {
+                    throw new Exception("Unable to open CAN-port, Error code: " + status.ToString());
+                }
             }
             catch
             {

@@ -49,13 +49,15 @@ namespace Calnolix.Interop
                 return false;
             }
             
-            uint num = 0;
+            // No record sits at the end of the address space, so the first record always opens a
+            // section, also one at address 0.
+            uint num = uint.MaxValue;
             uint num2 = 0;
 
             while ((str = reader.ReadLine()) != null)
             {
-                // A line shorter than two characters throws here.
-                string str2 = str.Substring(0, 2);
+                // A line shorter than two characters, such as a blank last line, is no record.
+                string str2 = str.PadRight(2).Substring(0, 2);
 
                 if (str2 == "S1")
                 {
@@ -66,8 +68,8 @@ namespace Calnolix.Interop
                     uint size = Convert.ToUInt32(str.Substring(2, 2), 0x10) - 3;
                     string name = null;
 
-                    // A gap or jump in the address starts a new section. The first record always
-                    // starts one, since 0 + 0 only matches a record at address 0.
+                    // A gap or jump in the address starts a new section, and so does the first
+                    // record.
                     if (key != (num + num2))
                     {
                         name = this.AddMemoryName(key);
@@ -101,6 +103,7 @@ namespace Calnolix.Interop
                     num2 = num6;
                 }
             }
+            reader.Close();
             flag = true;
             return flag;
         }

@@ -325,6 +325,7 @@ namespace Calnolix.Interop
                 catch
                 {
                     str = "NA";
+                    flag = true;
                 }
                 if ((status & 2) != 0)
                 {
@@ -338,22 +339,22 @@ namespace Calnolix.Interop
                 }
                 if ((status & 0x80) != 0)
                 {
-                    str = str + "ERROR_TX";
+                    str = str + "ERROR_TX, ";
                     flag = true;
                 }
                 if ((status & 0x100) != 0)
                 {
-                    str = str + "ERROR_RX";
+                    str = str + "ERROR_RX, ";
                     flag = true;
                 }
                 if ((status & 0x200) != 0)
                 {
-                    str = str + "ERROR_HW_OVERFLOW";
+                    str = str + "ERROR_HW_OVERFLOW, ";
                     flag = true;
                 }
                 if ((status & 0x400) != 0)
                 {
-                    str = str + "ERROR_SW_OVERFLOW";
+                    str = str + "ERROR_SW_OVERFLOW, ";
                     flag = true;
                 }
                 if (!flag)

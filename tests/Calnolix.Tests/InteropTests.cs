@@ -30,7 +30,7 @@ namespace Calnolix.Tests
                 "S10704101011121300",
                 "S107C000A1A2A3A400",
                 "S208030000010203043D",
-                "S9030000FC" });
+                "S9030000FC", "" });
             FirmwareDataContainer data = new FirmwareDataContainer();
             List<MemorySection> map = null;
 
@@ -49,6 +49,12 @@ namespace Calnolix.Tests
             Assert.Equal(28, data.Size);
 
             Assert.False(data.Add(0x420, 2, "ABC", 0, null));
+
+            // A first record at address 0 opens a section too.
+            File.WriteAllLines(file, new[] { "S1070000A1A2A3A400" });
+            data = new FirmwareDataContainer();
+            Assert.True(new Reads19().ReadS19(ref data, ref map, file, "S12C_64", XmlReader.Create(new StringReader(MemMap))));
+            Assert.Equal(new uint[] { 0 }, Sections(data).Select(s => s.StartAddr));
         }
 
         static IEnumerable<FirmwareDataSection> Sections(FirmwareDataContainer data)
