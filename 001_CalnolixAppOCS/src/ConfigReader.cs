@@ -53,8 +53,8 @@ namespace Calnolix.App.OCS
         }
 
         /// <summary>
-        /// Config mode must be entered before any menu read and left afterwards. If a read throws,
-        /// the exit call is never reached.
+        /// Config mode must be entered before any menu read and left afterwards, also when a read
+        /// throws.
         /// </summary>
         public static void ReadConfig(bool oldRC = false)
         {
@@ -69,6 +69,8 @@ namespace Calnolix.App.OCS
             // Work views are walked in tab order. On-Off views are numbered from zero after all
             // Crane and Extra tabs before them, so On-Off tabs are expected to come after those
             // tabs.
+            try
+            {
             for (int i = 0; i < TabPageControl.Instance.tabControl1.TabCount; i++ )
             {
                 WorkViewCtrl wvc =
@@ -105,6 +107,12 @@ namespace Calnolix.App.OCS
                 }
 
 
+            }
+            }
+            catch
+            {
+                ComUtils.ExitConfigMode();
+                throw;
             }
 
             if(!ComUtils.ExitConfigMode())

@@ -225,8 +225,12 @@ namespace Calnolix.App.OCS
 				{
 					// A character missing from lookup yields null, Concat turns it into "", and
 					// int.Parse then throws, which sends it to the catch block. Only whether the
-					// key exists matters here, since i is never read.
-					int i = int.Parse(string.Concat(lookup[tbox.Text[SelectionStart - 1]]));
+					// key exists matters here, since i is never read. At SelectionStart 0 no
+					// character was typed.
+					if (SelectionStart > 0)
+					{
+						int i = int.Parse(string.Concat(lookup[tbox.Text[SelectionStart - 1]]));
+					}
 					
 					AssembleFunction(tbox);
 					
@@ -413,7 +417,7 @@ namespace Calnolix.App.OCS
 			xmlFuncDesc2.Sections = 1;
 			xmlFuncDesc1.Type = "function";
 			xmlFuncDesc2.Type = "function";
-			xmlFuncDesc1.Img = (Image)img1.Clone();
+			xmlFuncDesc1.Img = img1 != null ? (Image)img1.Clone() : null;
 			xmlFuncDesc1.Name = strName1;
 			
 			

@@ -175,9 +175,10 @@ namespace Calnolix.App.OCS
                 {
                     // Evaluated only to fail fast: an unlisted character at the caret (lowercase
                     // is gone after ToUpper) yields null, Convert.ToString gives "", int.Parse
-                    // throws, and the generic handler strips that one character. At SelPos 0 the
-                    // index is -1 and lands in the same handler.
-                    num = int.Parse(Convert.ToString(this.lookup[ tBox.Text[ (SelPos-1) ] ]));
+                    // throws, and the generic handler strips that one character. At SelPos 0 no
+                    // character was typed, and the loop below checks the text.
+                    if (SelPos > 0)
+                        num = int.Parse(Convert.ToString(this.lookup[ tBox.Text[ (SelPos-1) ] ]));
 
                     i = 0;
                     // Sums per-character widths from lookup; two adjacent wide characters (width 2

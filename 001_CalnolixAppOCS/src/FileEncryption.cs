@@ -68,6 +68,7 @@ namespace Calnolix.App.OCS
             catch (System.Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message);
+                throw;
             }
 
 

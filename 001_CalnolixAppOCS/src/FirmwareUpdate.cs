@@ -207,7 +207,8 @@ namespace Calnolix.App.OCS
             string mcuType;
             FileEncryption fileEncryption = new FileEncryption(CalnolixSettings.Secure64BitKey);
             // The memory map file is encrypted. It is read through a decrypting stream, and the
-            // XmlReader over it is closed in the finally block whether or not reading succeeds.
+            // XmlReader and the stream under it are closed in the finally block whether or not
+            // reading succeeds.
             CryptoStream cryptoSteam = fileEncryption.GetDecryptionStream(CalnolixSettings.MemMapFile);
             XmlReader xmlCryptoReader = XmlReader.Create(cryptoSteam);
 
@@ -238,6 +239,7 @@ namespace Calnolix.App.OCS
             finally //Close the stream even if Exceptions is thrown
             {
                 xmlCryptoReader.Close();
+                fileEncryption.Cleanup();
             }
             // The user is shown power-up instructions before programming starts. Units with no
             // matching case get none.
@@ -307,7 +309,7 @@ namespace Calnolix.App.OCS
 
             // This runs on the update worker thread, so the modal instructions dialog is
             // marshalled to the UI thread and blocks the worker until it is closed.
-            this.Invoke(new MethodInvoker(() => { instruction.ShowDialog(this); }));
+            this.Invoke(new MethodInvoker(() => { instruction.ShowDialog(this); instruction.Dispose(); }));
         }
         
         /// <summary>
@@ -519,8 +521,10 @@ namespace Calnolix.App.OCS
         private void SearchEventHandler()
         {
             // Rows are cleared first, because DeviceExists and the version pass read the whole
-            // table.
+            // table. The worker adds and removes rows, so the grid is bound again only after it
+            // has ended.
             DeviceTable.Rows.Clear();
+            GridViewDevice.DataSource = null;
             StatusEvent += new EventHandler<StatusEventArgs>(progForm.StatusEventHandler);
             Thread t = new Thread(this.SearchBus);
             t.IsBackground = true;
@@ -529,6 +533,7 @@ namespace Calnolix.App.OCS
             progForm.ShowDialog();
             t.Join();
             StatusEvent -= new EventHandler<StatusEventArgs>(progForm.StatusEventHandler);
+            GridViewDevice.DataSource = DeviceTable;
             GridViewDevice.Invalidate();
         }
 

@@ -75,7 +75,11 @@ namespace Calnolix.App.OCS
             StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
-            g.DrawString(input, new Font("Arial Black", 5), Brushes.Black, resizedRect, format);
+            Font font = new Font("Arial Black", 5);
+            g.DrawString(input, font, Brushes.Black, resizedRect, format);
+            font.Dispose();
+            format.Dispose();
+            g.Dispose();
             return fimg;
         }//end method DrawFunction
     }//end class GUIUtils

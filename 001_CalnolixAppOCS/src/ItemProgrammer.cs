@@ -130,6 +130,8 @@ namespace Calnolix.App.OCS
             }
             catch (Exception e)
             {
+                // A run that failed while assembling leaves no messages for the next one.
+                MessageListUnit.Clear();
                 prgForm.SetUnitStatus(SingletonTranslator.Instance.translate("ItemProgrammer.SetUnitStatus.fail"));
                 MessageBox.Show(e.Message);
             }
@@ -202,6 +204,7 @@ namespace Calnolix.App.OCS
             }
             catch (Exception e)
             {
+                MessageListControl.Clear();
                 prgForm.SetControlStatus(SingletonTranslator.Instance.translate("ItemProgrammer.SetControlStatus.fail"));
                 MessageBox.Show(e.Message);
             }

@@ -319,8 +319,8 @@ namespace Calnolix.App.OCS
         }
 
         /// <summary>
-        /// Cancelling the save prompt keeps the window open. Any other answer stops the status
-        /// thread and closes the CAN link.
+        /// Cancelling the save prompt, or a save that did not happen, keeps the window open.
+        /// Otherwise the status thread stops and the CAN link closes.
         /// </summary>
         private void MainWindow_FormClosing(object sender, FormClosingEventArgs e)
         {
@@ -347,8 +347,7 @@ namespace Calnolix.App.OCS
 
         /// <summary>
         /// Returns true when the caller may go on and discard the current project: either there is
-        /// no control item, or the user chose Yes or No. Returns false only for Cancel or when the
-        /// dialog is closed.
+        /// no control item, the user chose Yes and the project was saved, or the user chose No.
         /// </summary>
         private bool PromptSave(string str)
         {
@@ -357,10 +356,9 @@ namespace Calnolix.App.OCS
                 DialogResult result = MessageBox.Show(str, "Save Project?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                 if (result == DialogResult.Yes)
                 {
-                    // On Yes, the caller continues even if the save failed or the Save As dialog
-                    // was cancelled, because SaveProject does not report the outcome.
-                    this.SaveProject();
-                    return true;
+                    // On Yes, the caller continues only if the project was saved: a failed save or
+                    // a cancelled Save As dialog keeps it.
+                    return this.SaveProject();
                 }
                 if (result == DialogResult.No)
                 {
@@ -429,13 +427,14 @@ namespace Calnolix.App.OCS
             this.Text = CalnolixSettings.AppName + " " + CalnolixSettings.AppVersion;
         }
 
-        private void SaveProject()
+        private bool SaveProject()
         {
             if ((this.CurrentSaveFile != null) && (this.CurrentSaveFile != ""))
             {
                 try
                 {
                     XMLLoader.Save(this.CurrentSaveFile);
+                    return true;
                 }
                 catch (Exception exception)
                 {
@@ -444,11 +443,12 @@ namespace Calnolix.App.OCS
             }
             else
             {
-                this.SaveProjectAs();
+                return this.SaveProjectAs();
             }
+            return false;
         }
 
-        private void SaveProjectAs()
+        private bool SaveProjectAs()
         {
             SaveFileDialog dialog = new SaveFileDialog {
                 InitialDirectory = CalnolixSettings.SavePath,
@@ -470,6 +470,7 @@ namespace Calnolix.App.OCS
                         XMLLoader.Save(fileName);
                         this.CurrentSaveFile = dialog.FileName;
                         this.Text = CalnolixSettings.AppName + " " + CalnolixSettings.AppVersion + " - " + this.CurrentSaveFile;
+                        return true;
                     }
                     catch (Exception exception)
                     {
@@ -477,6 +478,7 @@ namespace Calnolix.App.OCS
                     }
                 }
             }
+            return false;
         }
 
         private void SetText()
@@ -520,9 +522,17 @@ namespace Calnolix.App.OCS
                     // Read on the worker thread so a slow driver call blocks this loop and not the
                     // UI.
                     status = UsbCan.GetCanStatus();
-                    this.statusStrip.Invoke((MethodInvoker) delegate {
-                        this.canStatusLabel.Text = "CAN Status: " + (UsbCan.Connected ? "Connected" : "Disconnected") + ", Bus Speed: " + UsbCan.BitRate + " kbps, Bus Errors: " + status;
-                    });
+                    // The window may close between the handle check and the Invoke, which then
+                    // throws; the loop ends with the flag the closing cleared.
+                    try
+                    {
+                        this.statusStrip.Invoke((MethodInvoker) delegate {
+                            this.canStatusLabel.Text = "CAN Status: " + (UsbCan.Connected ? "Connected" : "Disconnected") + ", Bus Speed: " + UsbCan.BitRate + " kbps, Bus Errors: " + status;
+                        });
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
                 }
                 Thread.Sleep(100);
             }

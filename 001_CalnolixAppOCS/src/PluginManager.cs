@@ -56,13 +56,15 @@ namespace Calnolix.App.OCS
         private static Assembly LoadProgrammer(string path)
         {
             Assembly asm = null;
+            // A file that is no loadable assembly, such as a native DLL, is no plug-in, and
+            // neither is an assembly whose types cannot be loaded.
             try
             {
                 asm = Assembly.LoadFrom(path);
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                throw exc;
+                return null;
             }
 
  
@@ -78,9 +80,9 @@ namespace Calnolix.App.OCS
                     }
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                throw exc;
+                return null;
             }
             return null;
         }

@@ -204,11 +204,12 @@ namespace Calnolix.App.OCS
 		/// </summary>
 		public void SetUnitStatus(string str) {
 			// Once the form is closed, status updates from a still-running worker are dropped
-			// instead of touching a disposed label.
+			// instead of touching a disposed label; the form may also close between the check and
+			// the Invoke, which then throws.
 			if (!this.IsDisposed) {
 				if (this.lblPrgUnit.InvokeRequired) {
 					SetStatusCallback del = new SetStatusCallback(SetUnitStatus);
-					this.Invoke(del, new object[]{str});
+					try { this.Invoke(del, new object[]{str}); } catch (InvalidOperationException) { }
 					return;
 				}
 				lblPrgUnit.Text = str;
@@ -219,7 +220,7 @@ namespace Calnolix.App.OCS
 			if (!this.IsDisposed) {
 				if (this.lblPrgControl.InvokeRequired) {
 					SetStatusCallback del = new SetStatusCallback(SetControlStatus);
-					this.Invoke(del, new object[] { str });
+					try { this.Invoke(del, new object[] { str }); } catch (InvalidOperationException) { }
 					return;
 				}
 				lblPrgControl.Text = str;

@@ -105,6 +105,9 @@ namespace Calnolix.App.OCS
             // The image is cloned because rotating it changes the bitmap in place, and the
             // caller's image must stay as it was.
             Image i = (Image)img.Clone();
+            // The clone of the previous drag goes with it.
+            if (shadow.BackgroundImage != null)
+                shadow.BackgroundImage.Dispose();
             shadow.BackgroundImage = i;
             shadow.Location = location;
             shadow.Size = size;

@@ -144,6 +144,7 @@ namespace Calnolix.App.OCS
 		{
 			AddDAForm newDa = new AddDAForm(menuContainerUnits.flpBody);
             newDa.ShowDialog();
+            newDa.Dispose();
 		}
 
 		private void btnSearchUnit_Click(object sender, EventArgs e)
@@ -154,16 +155,19 @@ namespace Calnolix.App.OCS
 			{
 				DA26.DA26Config dcf = new DA26.DA26Config();
 				dcf.ShowDialog(this);
+				dcf.Dispose();
 			}
             //Search for DA units
             SearchUnitForm sea = new SearchUnitForm(menuContainerUnits.flpBody);
 			sea.ShowDialog();
+			sea.Dispose();
 		}
 
 		private void btnAddValve_Click(object sender, EventArgs e)
 		{
 			AddValveForm newValve = new AddValveForm(menuContainerValves.flpBody);
 			newValve.ShowDialog();
+			newValve.Dispose();
 		}
         
         #region HMI

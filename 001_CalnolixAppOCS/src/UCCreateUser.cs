@@ -77,14 +77,17 @@ namespace Calnolix.App.OCS
                 {
                     this.AddUser();
                     // Raised only after a successful add; with no subscriber this call throws, and
-                    // the catch below then shows the duplicate-name message.
+                    // the second catch below then shows that error.
                     AuthUserConfirmed();
                 }
-                catch 
+                catch (ArgumentException)
                 {
-                    // Any exception from AddUser or the event handler ends here with the same
-                    // message.
+                    // A duplicate name makes the user table throw this.
                     MessageBox.Show("Username exists, please choose another username.");
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
                 }
 			}
 		}

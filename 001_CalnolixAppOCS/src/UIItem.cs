@@ -463,7 +463,8 @@ namespace Calnolix.App.OCS
                 byte[] menulay = ((CtrlItem)this.ParentItem).MenuLayout;
                 int nr = TabPageControl.Instance.tabControl1.SelectedIndex + 1;
 
-                Bitmap imgrot = new Bitmap((CalnolixSettings.ImgPath + @"\Menus\Kryss.bmp").Replace('\\', System.IO.Path.DirectorySeparatorChar));
+                Bitmap kryss = new Bitmap((CalnolixSettings.ImgPath + @"\Menus\Kryss.bmp").Replace('\\', System.IO.Path.DirectorySeparatorChar));
+                Bitmap imgrot = kryss;
                 // MenuLayout holds three counts that split the tab numbers into consecutive
                 // ranges: crane menus, extra menus, then on/off menus. A tab past all three ranges
                 // keeps the default image.
@@ -479,6 +480,9 @@ namespace Calnolix.App.OCS
                     imgrot = new Bitmap((CalnolixSettings.ImgPath + @"\Menus\OnOff"+nr+".bmp").Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 }
                 e.Graphics.DrawImage(imgrot, (float)(float)((decimal)disp.MainDisplay.X * scaleFactor) + OffsetX, (float)(float)((decimal)disp.MainDisplay.Y * scaleFactor) + OffsetY, (float)(float)((decimal)disp.MainDisplaySize.Width * scaleFactor), (float)(float)((decimal)disp.MainDisplaySize.Height * scaleFactor));
+                // Both files are read again at the next paint; their bitmaps go now.
+                imgrot.Dispose();
+                kryss.Dispose();
             }
             foreach (FuncPort fp in (System.Collections.ArrayList)((CtrlItem)this.ParentItem).MenuList[TabPageControl.Instance.tabControl1.SelectedIndex])
             {
@@ -547,6 +551,7 @@ namespace Calnolix.App.OCS
                                     new Point(buttonPos.X-disptilt, buttonPos.Y+ointPortHeight)
                                 });
                             }
+                            imgrot.Dispose();
                         }
                         // The positions are reset because the icon step above moved them. The
                         // divider line is measured again from the row start.
@@ -607,6 +612,7 @@ namespace Calnolix.App.OCS
                                     new Point(buttonPos.X-disptilt, buttonPos.Y+ointPortHeight)
                                 });
                             }
+                            img.Dispose();
                         }
                         topPos = point;
                         buttonPos = point2;
@@ -796,8 +802,11 @@ namespace Calnolix.App.OCS
         {
             if (e.Button != MouseButtons.Left)
                 return;
-            // The move handler is removed so a plain click never starts a drag later.
+            // The move handler is removed so a plain click never starts a drag later, also the
+            // valve's one that a function in a menu valve took on.
             this.MouseMove -= item_MouseMove;
+            if (this.Parent is UIItem)
+                this.MouseMove -= ((UIItem)this.Parent).item_MouseMove;
             ((UIItem)sender).Show();
             Shadow.Hide();
         }

@@ -140,7 +140,7 @@ namespace Calnolix.App.OCS
 				// Only the first users element is read; the break stops after one pass.
 				while(reader.ReadToFollowing("users")) {
 					XmlReader users = reader.ReadSubtree();
-					while(reader.ReadToFollowing("user")) {
+					while(users.ReadToFollowing("user")) {
 						User user = new User();
 						users.ReadToFollowing("username");
 						user.UserName = users.ReadElementContentAsString();

@@ -52,8 +52,9 @@ namespace Calnolix.App.OCS
             bool FuncUpper = true;
 
             // Decimal division followed by Math.Round; for example PortXY1.X=100, PortXY2.X=400
-            // and 4 sections give 300/3 = 100 pixels between sections.
-            PortSpacing = (int)Math.Round((decimal)(PortXY2.X - PortXY1.X) / (decimal)(Sections - 1));
+            // and 4 sections give 300/3 = 100 pixels between sections. A one-section valve divides
+            // by one.
+            PortSpacing = (int)Math.Round((decimal)(PortXY2.X - PortXY1.X) / (decimal)Math.Max(Sections - 1, 1));
             // Half the vertical distance between the two port rows; for example rows at Y=50 and
             // Y=150 give 50.
             YDistance = (int)(PortXY2.Y - PortXY1.Y) / 2;

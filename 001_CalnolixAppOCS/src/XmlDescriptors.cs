@@ -332,7 +332,7 @@ namespace Calnolix.App.OCS
                 {
                     try
                     {
-                        XmlReader reader2 = reader.ReadSubtree();
+                        XmlReader reader2 = inner.ReadSubtree();
                         int i = 0;
                         while (reader2.ReadToFollowing("port"))
                         {

@@ -108,6 +108,13 @@ namespace Calnolix.Tests
             Assert.Equal("LIGHT", ItemSupervisor.Instance.FunctionList.Cast<FuncItem>().Single(f => f.Model == "FT005").Name);
             Assert.Contains("700 2 2 4B 05", bus.Tx());
             Assert.Contains("700 2 2 4A 82", bus.Tx());
+
+            // A text the control does not give fails the read, and the control leaves config mode.
+            bus.Reply("700 2 1 FE", "703 2 1 FE");
+            Menu(bus, "01", "01 05 00 00 00");
+            bus.Reply("700 2 1 FF", "703 2 1 FF");
+            Assert.StartsWith("Failed the read text string", Assert.Throws<System.Exception>(() => ConfigReader.ReadConfig()).Message);
+            Assert.Equal("700 2 1 FF", bus.Tx().Last());
         }
 
         [Fact]
@@ -117,8 +124,10 @@ namespace Calnolix.Tests
             Project.Control("RC_6F", 2, 1, 2);
             CreateFunctionType3Form form = new CreateFunctionType3Form();
             TextBox line = Project.Field<TextBox>(form, "tBoxInput11");
-            foreach (char c in "winch")
+            foreach (char c in "xwinch")
                 line.AppendText(c.ToString());
+            // Deleting the first character leaves the caret at 0.
+            line.Text = line.Text.Substring(1);
             Project.Click(form, "btnAccept_Click");
 
             FuncItem up = ItemSupervisor.Instance.FunctionList.Cast<FuncItem>().Single(f => f.Model == "FT001");

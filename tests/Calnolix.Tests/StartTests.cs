@@ -135,6 +135,17 @@ namespace Calnolix.Tests
         }
 
         [Fact]
+        public void PluginsLoadPastAFileThatIsNoAssembly()
+        {
+            Project.Load();
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            File.WriteAllBytes(Path.Combine(dir, "native.dll"), new byte[] { 0x7F, 0x45, 0x4C, 0x46, 0, 0, 0, 0 });
+            PluginManager.LoadPlugins(dir);
+            Assert.NotNull(PluginManager.GetProgrammer("S12C"));
+        }
+
+        [Fact]
         public void AboutShowsTheVersions()
         {
             Project.New();

@@ -67,6 +67,7 @@ namespace Calnolix.App.OCS
             {
                 Form frmDA26Config = new DA26Config();
                 frmDA26Config.ShowDialog(this);
+                frmDA26Config.Dispose();
             }
         }
 
