@@ -71,12 +71,12 @@ namespace Calnolix.Interop
         {
             get
             {
-                int num = 0;
+                int total = 0;
                 foreach (FirmwareDataSection section in this.MemoryArea)
                 {
-                    num += (int) section.Size;
+                    total += (int) section.Size;
                 }
-                return num;
+                return total;
             }
         }
     }

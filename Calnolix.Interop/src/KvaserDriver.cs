@@ -47,20 +47,19 @@ namespace Calnolix.Interop
         public long GetStatus()
         {
             long status = 0L;
-            Canlib.canStatus status2 = Canlib.canReadStatus(this.iCanHandle, ref status);
-            if (status2 != Canlib.canStatus.canOK)
+            Canlib.canStatus result = Canlib.canReadStatus(this.iCanHandle, ref status);
+            if (result != Canlib.canStatus.canOK)
             {
-                throw new Exception(status2.ToString());
+                throw new Exception(result.ToString());
             }
             return status;
         }
 
         public void OpenCanPort(int iBitrate)
         {
-            int num = iBitrate;
             // Only 125000 selects canBITRATE_125K (-4). Every other value falls back to
             // canBITRATE_50K (-7).
-            if (num == 0x1e848)
+            if (iBitrate == 125000)
             {
                 iBitrate = -4;
             }
@@ -98,15 +97,15 @@ namespace Calnolix.Interop
             // passes through unchanged.
             if (msg.flags == 4)
             {
-                msg.flags = 0x80;
+                msg.flags = CANMSG_EXTENDED;
             }
             else if (msg.flags == 1)
             {
-                msg.flags = 0x40;
+                msg.flags = CANMSG_RTR;
             }
             else if (msg.flags == 5)
             {
-                msg.flags = 0xc0;
+                msg.flags = CANMSG_EXTENDED | CANMSG_RTR;
             }
             if (status != Canlib.canStatus.canOK)
             {
@@ -137,21 +136,21 @@ namespace Calnolix.Interop
         {
             // The reverse of the mapping in ReadMsg. Flags with no match are sent as canMSG_STD
             // (2), and any RTR flag then stops applying.
-            int num = 2;
-            if (msg.flags == 0x80)
+            int flags = 2;
+            if (msg.flags == CANMSG_EXTENDED)
             {
-                num = 4;
+                flags = 4;
             }
-            else if (msg.flags == 0x40)
+            else if (msg.flags == CANMSG_RTR)
             {
-                num = 1;
+                flags = 1;
             }
-            else if (msg.flags == 0xc0)
+            else if (msg.flags == (CANMSG_EXTENDED | CANMSG_RTR))
             {
-                num = 5;
+                flags = 5;
             }
             // Blocks for up to iTimeout milliseconds until the frame is sent.
-            Canlib.canStatus status = Canlib.canWriteWait(this.iCanHandle, msg.id, msg.data, msg.len, num, (long)iTimeout);
+            Canlib.canStatus status = Canlib.canWriteWait(this.iCanHandle, msg.id, msg.data, msg.len, flags, iTimeout);
             if (status != Canlib.canStatus.canOK)
             {
                 throw new Exception(status.ToString());

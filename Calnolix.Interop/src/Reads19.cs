@@ -34,7 +34,6 @@ namespace Calnolix.Interop
         public bool ReadS19(ref FirmwareDataContainer data, ref List<MemorySection> memMap, string path, string mcuName, XmlReader memMapFile)
         {
             string str;
-            bool flag;
             // The memory map has to be loaded first, because AddMemoryName looks up each section's
             // name in it.
             this.ReadMcuXml(mcuName, memMapFile);
@@ -51,15 +50,15 @@ namespace Calnolix.Interop
             
             // No record sits at the end of the address space, so the first record always opens a
             // section, also one at address 0.
-            uint num = uint.MaxValue;
-            uint num2 = 0;
+            uint prevAddr = uint.MaxValue;
+            uint prevSize = 0;
 
             while ((str = reader.ReadLine()) != null)
             {
                 // A line shorter than two characters, such as a blank last line, is no record.
-                string str2 = str.PadRight(2).Substring(0, 2);
+                string recordType = str.PadRight(2).Substring(0, 2);
 
-                if (str2 == "S1")
+                if (recordType == "S1")
                 {
                     // An S1 record has a 16-bit address in characters 4 to 7. Its byte count
                     // covers the address, the data and the checksum, so subtracting 3 gives the
@@ -70,42 +69,41 @@ namespace Calnolix.Interop
 
                     // A gap or jump in the address starts a new section, and so does the first
                     // record.
-                    if (key != (num + num2))
+                    if (key != (prevAddr + prevSize))
                     {
                         name = this.AddMemoryName(key);
                     }
 
                     // The data is everything after the header and before the two-character
                     // checksum. The checksum is stored but never checked here.
-                    string data2 = str.Substring(8, str.Length - 10);
+                    string recordData = str.Substring(8, str.Length - 10);
                     byte checksum = Convert.ToByte(str.Substring(str.Length - 2, 2), 0x10);
-                    data.Add(key, size, data2, checksum, name);
-                    num = key;
-                    num2 = size;
+                    data.Add(key, size, recordData, checksum, name);
+                    prevAddr = key;
+                    prevSize = size;
                 }
-                else if (str2 == "S2")
+                else if (recordType == "S2")
                 {
                     // An S2 record has a 24-bit address, so the data length is the byte count
                     // minus 4 and the data starts at character 10.
-                    uint num5 = Convert.ToUInt32(str.Substring(4, 6), 0x10);
-                    uint num6 = Convert.ToUInt32(str.Substring(2, 2), 0x10) - 4;
-                    string str5 = null;
+                    uint key = Convert.ToUInt32(str.Substring(4, 6), 0x10);
+                    uint size = Convert.ToUInt32(str.Substring(2, 2), 0x10) - 4;
+                    string name = null;
 
-                    if (num5 != (num + num2))
+                    if (key != (prevAddr + prevSize))
                     {
-                        str5 = this.AddMemoryName(num5);
+                        name = this.AddMemoryName(key);
                     }
 
-                    string str6 = str.Substring(10, str.Length - 12);
-                    byte num7 = Convert.ToByte(str.Substring(str.Length - 2, 2), 0x10);
-                    data.Add(num5, num6, str6, num7, str5);
-                    num = num5;
-                    num2 = num6;
+                    string recordData = str.Substring(10, str.Length - 12);
+                    byte checksum = Convert.ToByte(str.Substring(str.Length - 2, 2), 0x10);
+                    data.Add(key, size, recordData, checksum, name);
+                    prevAddr = key;
+                    prevSize = size;
                 }
             }
             reader.Close();
-            flag = true;
-            return flag;
+            return true;
         }
 
         /// <summary>

@@ -71,13 +71,11 @@ namespace Calnolix.Interop
             
             try
             {
-                string baudRate2 = baudRate;
-                // 0xC350 is 50000 and 0x1E848 is 125000 bit/s. Any string other than "125" opens
-                // the port at 50 kbit/s.
-                int iBitrate = 0xc350;
-                if (baudRate2 == CAN_BAUD_125K)
+                // Any string other than "125" opens the port at 50 kbit/s.
+                int iBitrate = 50000;
+                if (baudRate == CAN_BAUD_125K)
                 {
-                    iBitrate = 0x1e848;
+                    iBitrate = 125000;
                 }
                 cDriver.OpenCanPort(iBitrate);
                 // The filter goes on after the port is opened, because SetFilter needs the open
@@ -159,7 +157,7 @@ namespace Calnolix.Interop
                 msg = new KvaserCanMsg();
                 if (extended)
                 {
-                    msg.flags |= 0x80;
+                    msg.flags |= UsbCan.CANMSG_EXTENDED;
                     // In the packed extended form the RTR flag sits in bit 0; in the packed
                     // standard form it sits in bit 20.
                     if ((id & 1) == 1)
@@ -176,8 +174,6 @@ namespace Calnolix.Interop
                 // byte, gets the most significant data byte. For example 0x1122 with size 2 gives
                 // 0x2211, so the bytes go out as 11 22.
                 data = fromMotorolaData(data, (int)size);
-                // KvaserCanMsg is a class, so msg2 refers to the same object as msg.
-                KvaserCanMsg msg2 = msg;
                 byte[] buffer = new byte[8];
                 buffer[0] = (byte)data;
                 buffer[1] = (byte)(data >> 8);
@@ -187,7 +183,7 @@ namespace Calnolix.Interop
                 buffer[5] = (byte)(data >> 40);
                 buffer[6] = (byte)(data >> 0x30);
                 buffer[7] = (byte)(data >> 0x38);
-                msg2.data = buffer;
+                msg.data = buffer;
                 msg.len = size;
                 cDriver.WriteMsg(msg, 50);
                 return "OK";
@@ -226,12 +222,12 @@ namespace Calnolix.Interop
         public static int ReadCan(out CANMsg msgOut)
         {
             KvaserCanMsg inMsg = new KvaserCanMsg();
-            int num = 0;
+            int result = 0;
             try
             {
                 inMsg = cDriver.ReadMsg();
                 msgOut = ConvertKvaserMsgToProgramMsg(inMsg);
-                if ((inMsg.flags & 0x80) != 0)
+                if ((inMsg.flags & CANMSG_EXTENDED) != 0)
                 {
                     msgOut.id = toMotorolaId(msgOut.id, true);
                 }
@@ -243,23 +239,23 @@ namespace Calnolix.Interop
                 {
                     msgOut.data = 0L;
                 }
-                num = 1;
+                result = ERROR_USBCAN_OK;
             }
             catch (Exception ex)
             {
                 // The empty-queue case is told apart by the exception message, which KvaserDriver
                 // sets from the canlib status name.
-                if (ex.Message.ToString() == "canERR_NOMSG")
+                if (ex.Message == "canERR_NOMSG")
                 {
-                    num = -7;
+                    result = ERROR_USBCAN_NO_MESSAGE;
                 }
                 else
                 {
-                    num = -4;
+                    result = ERROR_USBCAN_NOT_OPEN;
                 }
                 msgOut = new CANMsg();
             }
-            return num;
+            return result;
         }
 
         /// <summary>
@@ -269,7 +265,7 @@ namespace Calnolix.Interop
         /// </summary>
         public static int Receive(out CANMsg msg, uint id, uint mask, int to)
         {
-            int num2 = 0;
+            int result = 0;
             if (mask == 0)
             {
                 mask = 0xffffffff;
@@ -277,7 +273,6 @@ namespace Calnolix.Interop
 
             if (id == 0)
             {
-                id = 0;
                 mask = 0;
             }
             
@@ -290,14 +285,14 @@ namespace Calnolix.Interop
             // This polls without sleeping, so a waiting receive keeps the CPU busy.
             while ((DateTime.Now - now) < span)
             {
-                num2 = ReadCan(out msg);
+                result = ReadCan(out msg);
                 // Error codes other than -7 also go through the id test. A -4 read yields an id of
                 // 0, which only the accept-all case accepts.
-                if (num2 != -7)
+                if (result != ERROR_USBCAN_NO_MESSAGE)
                 {
                     if ((msg.id & mask) == id)
                     {
-                        return num2;
+                        return result;
                     }
                     continue;
                 }
@@ -313,8 +308,8 @@ namespace Calnolix.Interop
         public static string GetCanStatus()
         {
             long status = 0;
-            string str = "";
-            bool flag = false;
+            string statusText = "";
+            bool hasError = false;
 
             if (Connected)
             {
@@ -324,47 +319,47 @@ namespace Calnolix.Interop
                 }
                 catch
                 {
-                    str = "NA";
-                    flag = true;
+                    statusText = "NA";
+                    hasError = true;
                 }
-                if ((status & 2) != 0)
+                if ((status & KvaserDriver.ERROR_BUS_OFF) != 0)
                 {
-                    str = str + "ERROR_BUS_OFF, ";
-                    flag = true;
+                    statusText = statusText + "ERROR_BUS_OFF, ";
+                    hasError = true;
                 }
-                if ((status & 4) != 0)
+                if ((status & KvaserDriver.ERROR_WARNING) != 0)
                 {
-                    str = str + "ERROR_WARNINGG, ";
-                    flag = true;
+                    statusText = statusText + "ERROR_WARNINGG, ";
+                    hasError = true;
                 }
-                if ((status & 0x80) != 0)
+                if ((status & KvaserDriver.ERROR_TX) != 0)
                 {
-                    str = str + "ERROR_TX, ";
-                    flag = true;
+                    statusText = statusText + "ERROR_TX, ";
+                    hasError = true;
                 }
-                if ((status & 0x100) != 0)
+                if ((status & KvaserDriver.ERROR_RX) != 0)
                 {
-                    str = str + "ERROR_RX, ";
-                    flag = true;
+                    statusText = statusText + "ERROR_RX, ";
+                    hasError = true;
                 }
-                if ((status & 0x200) != 0)
+                if ((status & KvaserDriver.ERROR_HW_OVERFLOW) != 0)
                 {
-                    str = str + "ERROR_HW_OVERFLOW, ";
-                    flag = true;
+                    statusText = statusText + "ERROR_HW_OVERFLOW, ";
+                    hasError = true;
                 }
-                if ((status & 0x400) != 0)
+                if ((status & KvaserDriver.ERROR_SW_OVERFLOW) != 0)
                 {
-                    str = str + "ERROR_SW_OVERFLOW, ";
-                    flag = true;
+                    statusText = statusText + "ERROR_SW_OVERFLOW, ";
+                    hasError = true;
                 }
-                if (!flag)
+                if (!hasError)
                 {
-                    str = "NO_ERROR";
+                    statusText = "NO_ERROR";
                 }
-                str = str.TrimEnd(new char[] { ',', ' ' });
-                lastError = str;
-                canStatus = str;
-                return str;
+                statusText = statusText.TrimEnd(new char[] { ',', ' ' });
+                lastError = statusText;
+                canStatus = statusText;
+                return statusText;
             }
             return "NOT CONNECTED";
         }
@@ -448,27 +443,27 @@ namespace Calnolix.Interop
         /// </summary>
         public static uint toMotorolaId(ulong canId, bool extend)
         {
-            uint[] numArray = new uint[4];
+            uint[] bytes = new uint[4];
             if (extend)
             {
-                numArray[0] = (uint)((canId & ((ulong)0x1fe00000L)) >> 0x15);
-                numArray[1] = (uint)((canId & 0x1c0000L) >> 13);
-                numArray[1] |= (uint)((canId & 0x38000L) >> 15);
-                numArray[2] = (uint)((canId & 0x7f80L) >> 7);
-                numArray[3] = (uint)((canId & 0x7fL) << 1);
-                numArray[1] |= 0x18;
+                bytes[0] = (uint)((canId & 0x1fe00000L) >> 0x15);
+                bytes[1] = (uint)((canId & 0x1c0000L) >> 13);
+                bytes[1] |= (uint)((canId & 0x38000L) >> 15);
+                bytes[2] = (uint)((canId & 0x7f80L) >> 7);
+                bytes[3] = (uint)((canId & 0x7fL) << 1);
+                bytes[1] |= 0x18;
             }
             else
             {
-                numArray[0] = (uint)((canId & 0x7f8L) >> 3);
-                numArray[1] = (uint)((canId & 7L) << 5);
-                numArray[2] = 0;
-                numArray[3] = 0;
+                bytes[0] = (uint)((canId & 0x7f8L) >> 3);
+                bytes[1] = (uint)((canId & 7L) << 5);
+                bytes[2] = 0;
+                bytes[3] = 0;
             }
-            uint num = (numArray[0] & 0xff) << 0x18;
-            num |= (numArray[1] & 0xff) << 0x10;
-            num |= (numArray[2] & 0xff) << 8;
-            return (num | (numArray[3] & 0xff));
+            uint packed = (bytes[0] & 0xff) << 0x18;
+            packed |= (bytes[1] & 0xff) << 0x10;
+            packed |= (bytes[2] & 0xff) << 8;
+            return (packed | (bytes[3] & 0xff));
         }
 
         /// <summary>
@@ -477,38 +472,38 @@ namespace Calnolix.Interop
         /// </summary>
         public static uint fromMotorolaId(uint[] canId, bool extended)
         {
-            uint num = ((((canId[0] << 0x15) | ((canId[1] & 0xe0) << 13)) | ((canId[1] & 7) << 15)) | (canId[2] << 7)) | ((canId[3] & 0xfe) >> 1);
+            uint id = ((((canId[0] << 0x15) | ((canId[1] & 0xe0) << 13)) | ((canId[1] & 7) << 15)) | (canId[2] << 7)) | ((canId[3] & 0xfe) >> 1);
             if (!extended)
             {
-                num = num >> 0x12;
+                id = id >> 0x12;
             }
-            return num;
+            return id;
         }
 
         public static uint fromMotorolaId(uint canIdIn, bool extended)
         {
-            uint[] numArray = new uint[4];
+            uint[] bytes = new uint[4];
             if (extended)
             {
-                numArray[0] = (canIdIn & 0xff000000) >> 0x18;
-                numArray[1] = (canIdIn & 0xff0000) >> 0x10;
-                numArray[2] = (canIdIn & 0xff00) >> 8;
-                numArray[3] = canIdIn & 0xff;
+                bytes[0] = (canIdIn & 0xff000000) >> 0x18;
+                bytes[1] = (canIdIn & 0xff0000) >> 0x10;
+                bytes[2] = (canIdIn & 0xff00) >> 8;
+                bytes[3] = canIdIn & 0xff;
             }
             else
             {
                 // In standard mode only the low 16 bits are read, with the high byte of those
                 // first. So 0xFFE0 gives 0x7FF, which means a packed standard id has to be passed
                 // as its upper 16 bits shifted down.
-                numArray[0] = (canIdIn & 0xff00) >> 8;
-                numArray[1] = canIdIn & 0xff;
+                bytes[0] = (canIdIn & 0xff00) >> 8;
+                bytes[1] = canIdIn & 0xff;
             }
-            uint num = ((((numArray[0] << 0x15) | ((numArray[1] & 0xe0) << 13)) | ((numArray[1] & 7) << 15)) | (numArray[2] << 7)) | ((numArray[3] & 0xfe) >> 1);
+            uint id = ((((bytes[0] << 0x15) | ((bytes[1] & 0xe0) << 13)) | ((bytes[1] & 7) << 15)) | (bytes[2] << 7)) | ((bytes[3] & 0xfe) >> 1);
             if (!extended)
             {
-                num = num >> 0x12;
+                id = id >> 0x12;
             }
-            return num;
+            return id;
         }
 
         /// <summary>
@@ -517,14 +512,14 @@ namespace Calnolix.Interop
         /// </summary>
         private static ulong fromMotorolaData(ulong canData, int nrByte)
         {
-            ulong num = 0;
+            ulong reversed = 0;
             for (int i = 0; i < nrByte; i++)
             {
-                num = num << 8;
-                num |= canData & 0xff;
+                reversed = reversed << 8;
+                reversed |= canData & 0xff;
                 canData = canData >> 8;
             }
-            return num;
+            return reversed;
         }
         
         /// <summary>
