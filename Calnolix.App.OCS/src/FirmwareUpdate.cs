@@ -96,7 +96,7 @@ namespace Calnolix.App.OCS
             foreach (XmlDeviceDescriptor type in ItemRegistry.ListDeviceTypes)
             {
                 //Update status
-                SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.SearchingFor") + " " + type.Name, (Status)0, (Int32)(100 * ((decimal)count / (decimal)(no))));
+                SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.SearchingFor") + " " + type.Name, Status.Working, (Int32)(100 * ((decimal)count / (decimal)(no))));
 
                 // These three types get no ID request. Displays are added below, and only once a
                 // matching RC unit has set displayType.
@@ -118,14 +118,14 @@ namespace Calnolix.App.OCS
             }
             // Row count before the version pass. Parse methods remove rows whose reply does not
             // match, which shifts later rows down by one.
-            int temp = DeviceTable.Rows.Count;
+            int rowCount = DeviceTable.Rows.Count;
 
             //Go through all devicelists and add version infromation
             for (int i = 0; i < DeviceTable.Rows.Count; i++)
             {
                 DataRow row = DeviceTable.Rows[i];
                 //Update Status
-                SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.GatherInfo") + " " + row[deviceTypeCol], (Status)0, (Int32)(100 * (i / ((decimal)(DeviceTable.Rows.Count)))));
+                SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.GatherInfo") + " " + row[deviceTypeCol], Status.Working, (Int32)(100 * (i / ((decimal)(DeviceTable.Rows.Count)))));
 
                 if (row[deviceTypeCol].Equals("Display_6F") || row[deviceTypeCol].Equals("Display_8F"))
                 {
@@ -133,14 +133,14 @@ namespace Calnolix.App.OCS
                         //Set if an update is avalible
                         row[updateFirmwareCol] = IsUpdateAvalible(row);
                     else
-                        if (temp != DeviceTable.Rows.Count)
+                        if (rowCount != DeviceTable.Rows.Count)
                         {
                             // A row was removed, so the next row now sits at index i. Stepping
                             // back makes the loop's i++ visit it. For example, with 5 rows,
                             // removing row 2 moves row 3 to index 2, and i goes 2, then 1, then
                             // back to 2.
                             i--;
-                            temp = DeviceTable.Rows.Count;
+                            rowCount = DeviceTable.Rows.Count;
                         }
                         else
                             continue;
@@ -152,12 +152,12 @@ namespace Calnolix.App.OCS
                         //Set if an update is avalible
                         row[updateFirmwareCol] = IsUpdateAvalible(row);
                     else
-                        if (temp != DeviceTable.Rows.Count)
+                        if (rowCount != DeviceTable.Rows.Count)
                         {
                             // Same rewind as for displays: revisit the row that slid into slot i
                             // after a removal.
                             i--;
-                            temp = DeviceTable.Rows.Count;
+                            rowCount = DeviceTable.Rows.Count;
                         }
                         else
                             continue;
@@ -165,7 +165,7 @@ namespace Calnolix.App.OCS
             }
 
             //Update Status
-            SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.SearchDone"), (Status)4, 100);
+            SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.SearchDone"), Status.Exit, 100);
         }
 
         private void UpdateSelected()
@@ -192,7 +192,7 @@ namespace Calnolix.App.OCS
             }
 
             //Update Status
-            SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.UpdateDone"), (Status)4, 100);
+            SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.UpdateDone"), Status.Exit, 100);
         }
 
         private Boolean UpdateSingle(DataRow row, int maxRetries)
@@ -233,7 +233,7 @@ namespace Calnolix.App.OCS
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.ReadBinaryError"), (Status)2, 0);
+                SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Status.ReadBinaryError"), Status.Error, 0);
                 return false;
             }
             finally //Close the stream even if Exceptions is thrown
@@ -275,7 +275,7 @@ namespace Calnolix.App.OCS
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
-                SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Info.UpdateError"), (Status)2, 0);
+                SetStatus(SingletonTranslator.Instance.translate("FirmwareUpdate.Info.UpdateError"), Status.Error, 0);
                 return false;
             }
             finally //Cleanup handler even if exception is thrown
@@ -452,7 +452,7 @@ namespace Calnolix.App.OCS
 
         private UInt32 SendDisplaySerialRequest()
         {
-            UInt32 temp = 0;
+            UInt32 serial = 0;
             UsbCan.CANMsg id_recData = new UsbCan.CANMsg();
 
             UsbCan.WriteCan(0x03180000, 0x0a, 1, true);
@@ -463,10 +463,10 @@ namespace Calnolix.App.OCS
                 // A valid serial reply is 4 bytes long, with the top byte echoing command 0x0a and
                 // the lower 24 bits holding the serial.
                 if (id_recData.len == 4 && id_recData.data >> (8 * 3) == 0x0a)
-                    temp = (UInt32)(id_recData.data & 0x00FFFFFF);
+                    serial = (UInt32)(id_recData.data & 0x00FFFFFF);
             }
 
-            return temp;
+            return serial;
         }
 
         private void SendIdRequest(XmlDeviceDescriptor xdd)
