@@ -89,14 +89,14 @@ namespace Calnolix.App.OCS
         {
             int status = 0;
 
-            TimeSpan time = new TimeSpan(0, 0, 2); ;
+            TimeSpan time = new TimeSpan(0, 0, 2);
             DateTime starttime = DateTime.Now;
 
             while (DateTime.Now - starttime < time)
             {
                 status = UsbCan.ReadCan(out msg);
 
-                if (status != -7)
+                if (status != UsbCan.ERROR_USBCAN_NO_MESSAGE)
                 {
                     return status;
                 }
@@ -111,11 +111,10 @@ namespace Calnolix.App.OCS
         {
             int status = 0;
 
-            mask = (mask == 0 ? 4294967295 : mask);
+            mask = (mask == 0 ? 0xFFFFFFFF : mask);
 
             if (id == 0)
             {
-                id = 0;
                 mask = 0;
             }
 
@@ -128,7 +127,7 @@ namespace Calnolix.App.OCS
             {
                 status = UsbCan.ReadCan(out msg);
 
-                if (status != -7 && (msg.id & mask) == id)
+                if (status != UsbCan.ERROR_USBCAN_NO_MESSAGE && (msg.id & mask) == id)
                 {
                     return status;
                 }

@@ -130,8 +130,8 @@ namespace Calnolix.App.OCS
             List<MenuText> texts = new List<MenuText>();
             List<MenuSymbol> symbols = new List<MenuSymbol>();
 
-            ulong protocol = (ulong)viewIndex + ((ulong)1);
-            protocol = onOff ? protocol | (ulong)0x80 : protocol;
+            ulong protocol = (ulong)viewIndex + 1;
+            protocol = onOff ? protocol | 0x80 : protocol;
             List<ulong> list = ComUtils.GetSymbolsInMenu(protocol);
 
             string what = onOff ? "On-Off menu " : "Crane/Extra menu ";
@@ -338,7 +338,7 @@ namespace Calnolix.App.OCS
         {
             List<MenuSymbol> symbols = new List<MenuSymbol>();
 
-            ulong spoolIndex = (ulong)viewIndex + ((ulong)1);
+            ulong spoolIndex = (ulong)viewIndex + 1;
             ulong symbolsWord = ComUtils.GetSymbolsInMenuType1(spoolIndex);
 
             ReadSymbolNumbersType1(symbolsWord, ref symbols);
@@ -350,7 +350,7 @@ namespace Calnolix.App.OCS
         {
             List<MenuText> texts = new List<MenuText>();
 
-            ulong spoolIndex = (ulong)viewIndex + ((ulong)1);
+            ulong spoolIndex = (ulong)viewIndex + 1;
             // The older On-Off format asks for four texts per menu, one per index 1-4. Each text
             // goes to positions 2-5, and empty answers are skipped instead of failing.
             for (byte i = 0; i <= 3; i++)

@@ -315,7 +315,7 @@ namespace Calnolix.App.OCS
                 return;
 
             // send request command to start new dialog - using pid 0x02
-            UsbCan.WriteCan(id, (unchecked((ulong)0x10000000) | ((ulong)tableind << 16) |
+            UsbCan.WriteCan(id, (0x10000000 | ((ulong)tableind << 16) |
                 ((ulong)index << 8) | 0x04), 4, false);
             while (true)
             {
@@ -356,11 +356,11 @@ namespace Calnolix.App.OCS
                 {
                     break;
                 }
-                UsbCan.WriteCan(id, (unchecked((ulong)0x10000000) | ((ulong)tableind << 16) |
+                UsbCan.WriteCan(id, (0x10000000 | ((ulong)tableind << 16) |
                     ((ulong)index << 8) | 0x04), 4, false);
             }
             // end of dialog
-            UsbCan.WriteCan(id, (unchecked((ulong)0x00) | (ulong)0xFF), 1, false);
+            UsbCan.WriteCan(id, 0xFF, 1, false);
             if (CANInterface.Instance.Receive(out msg, (0xFF00 & id) << 16,
                 0xFF000000, 0) <= 0)
                 return;
@@ -438,7 +438,7 @@ namespace Calnolix.App.OCS
                 return;
 
             // end of dialog
-            UsbCan.WriteCan(id, (unchecked((ulong)0x00) | (ulong)0xFF), 1, false);
+            UsbCan.WriteCan(id, 0xFF, 1, false);
 
             if (CANInterface.Instance.Receive(out msg, (0xFF00 & id) << 16,
                 0xFF000000, 0) <= 0)
