@@ -118,20 +118,20 @@ namespace Calnolix.App.OCS
 						
 						XmlReader dictReader = xmlReader.ReadSubtree();
 						dictReader.ReadToFollowing("tagname");
-						o.tag = (string)dictReader.ReadElementContentAsString();
+						o.tag = dictReader.ReadElementContentAsString();
 						Console.WriteLine(o.tag);
 															
 						while (dictReader.ReadToFollowing("translation"))
 						{
 							// The first attribute of each translation element is taken as its
 							// language, whatever its name.
-							string lang = (string) dictReader.GetAttribute(0).ToString();
+							string lang = dictReader.GetAttribute(0);
 							if (!(this._languages.Contains(lang)))
 							{
 								this._languages.Add(lang);
 							}
 							
-							string text = (string) dictReader.ReadElementContentAsString();;
+							string text = dictReader.ReadElementContentAsString();
 							o.hText[lang]=text;
 						}	
 						
@@ -186,7 +186,7 @@ namespace Calnolix.App.OCS
 						{
 							xmlTextWriter.WriteStartElement("translation");
 							xmlTextWriter.WriteAttributeString("language",trans_key.ToString());
-							xmlTextWriter.WriteString(((DictionaryText)textDictionary[key.ToString()]).hText[(string)trans_key.ToString()].ToString());
+							xmlTextWriter.WriteString(((DictionaryText)textDictionary[key.ToString()]).hText[trans_key].ToString());
 							xmlTextWriter.WriteEndElement();
 						}
 						xmlTextWriter.WriteEndElement();
@@ -233,7 +233,7 @@ namespace Calnolix.App.OCS
 			}
 			catch
 			{
-				return Convert.ToString("Unknown tag");
+				return "Unknown tag";
 			}
 		}
 		

@@ -365,7 +365,7 @@ namespace Calnolix.App.OCS
                 var portwidth = this.ParentItem.Placed == true && this.Parent.GetType().Equals(typeof(UIItem)) == false 
                     ? Decimal.ToInt32((((ValveItem)this.ParentItem).PortSpacing - 18) * ScaleFactor) : this.Width;
                 int w = (int)((float)portwidth * 0.96);
-                Rectangle rect = new Rectangle(0, 0, (int)portwidth, (int)w);
+                Rectangle rect = new Rectangle(0, 0, portwidth, w);
                 StringFormat fmt = new StringFormat();
                 fmt.Alignment = StringAlignment.Center;
                 fmt.LineAlignment = StringAlignment.Center;
@@ -444,8 +444,8 @@ namespace Calnolix.App.OCS
             // this control must sit inside a WorkViewCtrl. The loop below reads the menu of the
             // selected tab instead.
             int senstot = ((System.Collections.ArrayList)((CtrlItem)this.ParentItem).MenuList[((WorkViewCtrl)this.Parent).MenuNr - 1]).Count;
-            int ointPortWidth = (int)(disp.DisplayRefSize * scaleFactor);
-            int ointPortHeight = ointPortWidth;
+            int portWidth = (int)(disp.DisplayRefSize * scaleFactor);
+            int portHeight = portWidth;
             int disptilt = (int)(disp.DisplayTilt * scaleFactor);
             int nxtrow = (int)(disp.DisplayDivider * scaleFactor);
             // senstot / 4 is integer division. With 8 entries this is 2, so the next-row tilt
@@ -453,7 +453,7 @@ namespace Calnolix.App.OCS
             int nextrowytilt = (int)(disptilt * (1m / (senstot / 4) + 1 + 0.1m)); //OY
             // For example, with 8 entries (2 per row), port width 20 and divider 5, the row length
             // is 3*20 + 2*5 = 70 and displen is 70 / 2 = 35.
-            int rowlength = (senstot / 4 + 1) * ointPortWidth + (senstot / 4) * nxtrow;
+            int rowlength = (senstot / 4 + 1) * portWidth + (senstot / 4) * nxtrow;
             int displen = rowlength / (senstot / 4);
             point = new Point((int)(scaleFactor * disp.LeftDisplay.X) + OffsetX, (int)(scaleFactor * disp.LeftDisplay.Y) + OffsetY);
             point2 = new Point((int)(scaleFactor * disp.RightDisplay.X) + OffsetX, (int)(scaleFactor * disp.RightDisplay.Y) + OffsetY);
@@ -479,7 +479,7 @@ namespace Calnolix.App.OCS
                     nr = nr - (menulay[0] + menulay[1]);
                     imgrot = new Bitmap((CalnolixSettings.ImgPath + @"\Menus\OnOff"+nr+".bmp").Replace('\\', System.IO.Path.DirectorySeparatorChar));
                 }
-                e.Graphics.DrawImage(imgrot, (float)(float)((decimal)disp.MainDisplay.X * scaleFactor) + OffsetX, (float)(float)((decimal)disp.MainDisplay.Y * scaleFactor) + OffsetY, (float)(float)((decimal)disp.MainDisplaySize.Width * scaleFactor), (float)(float)((decimal)disp.MainDisplaySize.Height * scaleFactor));
+                e.Graphics.DrawImage(imgrot, (float)((decimal)disp.MainDisplay.X * scaleFactor) + OffsetX, (float)((decimal)disp.MainDisplay.Y * scaleFactor) + OffsetY, (float)((decimal)disp.MainDisplaySize.Width * scaleFactor), (float)((decimal)disp.MainDisplaySize.Height * scaleFactor));
                 // Both files are read again at the next paint; their bitmaps go now.
                 imgrot.Dispose();
                 kryss.Dispose();
@@ -493,7 +493,7 @@ namespace Calnolix.App.OCS
                 int h = (int)((float)size * 0.96);
                 float startx = Decimal.ToInt32(((decimal)coord.X - 1) * scaleFactor - (decimal)((float)size / 2));
                 float starty = Decimal.ToInt32(((decimal)coord.Y - 1) * scaleFactor - (decimal)((float)h / 2));
-                Rectangle rect = new Rectangle((Int32)(startx + OffsetX), (Int32)(starty + OffsetY), (int)size, (int)h);
+                Rectangle rect = new Rectangle((Int32)(startx + OffsetX), (Int32)(starty + OffsetY), size, h);
                 using (Brush brush = new SolidBrush(Color.FromArgb(127, 230, 230, 230)))
                 {
                     e.Graphics.FillRectangle(brush, startx + OffsetX, starty + OffsetY, size, h);
@@ -528,7 +528,7 @@ namespace Calnolix.App.OCS
                             // so an odd count puts the extra section on the lower row.
                             if (fp.SecNum <= ((CtrlItem)this.ParentItem).Sections / 2)
                             {
-                                topPos.X += (fp.SecNum - 1) * (ointPortWidth + nxtrow);
+                                topPos.X += (fp.SecNum - 1) * (portWidth + nxtrow);
                                 topPos.Y -= (fp.SecNum - 1) * disptilt;
                                 // The three points are the upper-left, upper-right and lower-left
                                 // corners, so the image is drawn as a tilted parallelogram that
@@ -536,19 +536,19 @@ namespace Calnolix.App.OCS
                                 e.Graphics.DrawImage(imgrot, new Point[]
                                 {
                                     topPos,
-                                    new Point(topPos.X+ointPortWidth, topPos.Y-disptilt), 
-                                    new Point(topPos.X+disptilt, topPos.Y+ointPortHeight)
+                                    new Point(topPos.X+portWidth, topPos.Y-disptilt), 
+                                    new Point(topPos.X+disptilt, topPos.Y+portHeight)
                                 });
                             }
                             else
                             {
-                                buttonPos.X += (fp.SecNum - ((CtrlItem)this.ParentItem).Sections / 2 - 1) * (ointPortWidth + nxtrow);
+                                buttonPos.X += (fp.SecNum - ((CtrlItem)this.ParentItem).Sections / 2 - 1) * (portWidth + nxtrow);
                                 buttonPos.Y += (fp.SecNum - ((CtrlItem)this.ParentItem).Sections / 2 - 1) * (disptilt);
                                 e.Graphics.DrawImage(imgrot, new Point[]
                                 {
                                     buttonPos,
-                                    new Point(buttonPos.X+ointPortWidth, buttonPos.Y+disptilt), 
-                                    new Point(buttonPos.X-disptilt, buttonPos.Y+ointPortHeight)
+                                    new Point(buttonPos.X+portWidth, buttonPos.Y+disptilt), 
+                                    new Point(buttonPos.X-disptilt, buttonPos.Y+portHeight)
                                 });
                             }
                             imgrot.Dispose();
@@ -566,18 +566,18 @@ namespace Calnolix.App.OCS
                                 // later section is drawn half a divider gap before its icon.
                                 if ((fp.SecNum - 1) > 0)
                                 {
-                                    topPos.X += (fp.SecNum - 1) * (ointPortWidth + nxtrow) - nxtrow / 2;
+                                    topPos.X += (fp.SecNum - 1) * (portWidth + nxtrow) - nxtrow / 2;
                                     topPos.Y -= (fp.SecNum - 1) * (disptilt);
-                                    e.Graphics.DrawLine(p, new Point(topPos.X, topPos.Y), new Point(topPos.X + disptilt, topPos.Y + ointPortHeight));
+                                    e.Graphics.DrawLine(p, new Point(topPos.X, topPos.Y), new Point(topPos.X + disptilt, topPos.Y + portHeight));
                                 }
                             }
                             else
                             {
                                 if ((fp.SecNum - ((CtrlItem)this.ParentItem).Sections / 2 - 1) > 0)
                                 {
-                                    buttonPos.X += (fp.SecNum - ((CtrlItem)this.ParentItem).Sections / 2 - 1) * (ointPortWidth + nxtrow) - nxtrow / 2;
+                                    buttonPos.X += (fp.SecNum - ((CtrlItem)this.ParentItem).Sections / 2 - 1) * (portWidth + nxtrow) - nxtrow / 2;
                                     buttonPos.Y += (fp.SecNum - ((CtrlItem)this.ParentItem).Sections / 2 - 1) * (disptilt);
-                                    e.Graphics.DrawLine(p, new Point(buttonPos.X, buttonPos.Y), new Point(buttonPos.X - disptilt, buttonPos.Y + ointPortHeight));
+                                    e.Graphics.DrawLine(p, new Point(buttonPos.X, buttonPos.Y), new Point(buttonPos.X - disptilt, buttonPos.Y + portHeight));
                                 }
                             }
                         }
@@ -597,8 +597,8 @@ namespace Calnolix.App.OCS
                                 e.Graphics.DrawImage(img, new Point[]
                                 {
                                     topPos,
-                                    new Point(topPos.X+ointPortWidth, topPos.Y-disptilt), 
-                                    new Point(topPos.X+disptilt, topPos.Y+ointPortHeight)
+                                    new Point(topPos.X+portWidth, topPos.Y-disptilt), 
+                                    new Point(topPos.X+disptilt, topPos.Y+portHeight)
                                 });
                             }
                             else
@@ -608,8 +608,8 @@ namespace Calnolix.App.OCS
                                 e.Graphics.DrawImage(img, new Point[]
                                 {
                                     buttonPos,
-                                    new Point(buttonPos.X+ointPortWidth, buttonPos.Y+disptilt), 
-                                    new Point(buttonPos.X-disptilt, buttonPos.Y+ointPortHeight)
+                                    new Point(buttonPos.X+portWidth, buttonPos.Y+disptilt), 
+                                    new Point(buttonPos.X-disptilt, buttonPos.Y+portHeight)
                                 });
                             }
                             img.Dispose();
@@ -625,7 +625,7 @@ namespace Calnolix.App.OCS
                                 {
                                     topPos.X += (fp.SecNum - 1) * (displen);
                                     topPos.Y -= (fp.SecNum - 1) * (nextrowytilt);
-                                    e.Graphics.DrawLine(p,new Point(topPos.X,topPos.Y),new Point(topPos.X+disptilt,topPos.Y+ointPortHeight));
+                                    e.Graphics.DrawLine(p,new Point(topPos.X,topPos.Y),new Point(topPos.X+disptilt,topPos.Y+portHeight));
                                 }
                             }
                             else
@@ -634,7 +634,7 @@ namespace Calnolix.App.OCS
                                 {
                                     buttonPos.X += (fp.SecNum - senstot / 4 - 1) * (displen);
                                     buttonPos.Y += (fp.SecNum - senstot / 4 - 1) * (nextrowytilt);
-                                    e.Graphics.DrawLine(p, new Point(buttonPos.X, buttonPos.Y), new Point(buttonPos.X - disptilt, buttonPos.Y + ointPortHeight));
+                                    e.Graphics.DrawLine(p, new Point(buttonPos.X, buttonPos.Y), new Point(buttonPos.X - disptilt, buttonPos.Y + portHeight));
                                 }
                             }
                         }
