@@ -17,7 +17,7 @@ namespace Calnolix.App.OCS
         DESCryptoServiceProvider DES;
         string sKey;
 
-        MD5 md5checlsum;
+        MD5 md5Checksum;
 
         bool checkSumOn;
 
@@ -29,7 +29,7 @@ namespace Calnolix.App.OCS
 
             DES = new DESCryptoServiceProvider();
 
-            md5checlsum = MD5.Create();
+            md5Checksum = MD5.Create();
 
             checkSumOn = true;
 
@@ -147,17 +147,17 @@ namespace Calnolix.App.OCS
             using (FileStream fs = new System.IO.FileStream(file, System.IO.FileMode.Open, System.IO.FileAccess.Read))
             {
                 //Parse Checksum from file
-                byte[] md3 = new Byte[16];
+                byte[] storedHash = new Byte[16];
 
-                fs.Read(md3, 0, 16);
+                fs.Read(storedHash, 0, 16);
 
 
                 //Calulate new checksum for rest of the file
-                byte[] md4 = md5checlsum.ComputeHash(fs);
+                byte[] computedHash = md5Checksum.ComputeHash(fs);
                 fs.Close();
 
                 //Compare all bytes
-                if (Convert.ToBase64String(md3) == Convert.ToBase64String(md4))
+                if (Convert.ToBase64String(storedHash) == Convert.ToBase64String(computedHash))
                 {
                     return true;
                 }
@@ -179,7 +179,7 @@ namespace Calnolix.App.OCS
 
             using (FileStream fs = File.OpenRead(oldfile))
             {
-                md5 = md5checlsum.ComputeHash(fs);
+                md5 = md5Checksum.ComputeHash(fs);
 
                 fs.Close();
             }
@@ -226,14 +226,14 @@ namespace Calnolix.App.OCS
         public FileStream skipMD5Bytes(FileStream stream)
         {
 
-            byte[] md3 = new Byte[16];
+            byte[] storedHash = new Byte[16];
 
 
             //Parse checksum from the begning of the file
-            int red = stream.Read(md3, 0, md3.Length);
+            int read = stream.Read(storedHash, 0, storedHash.Length);
 
             //Check that file was large enough
-            if (red != md3.Length)
+            if (read != storedHash.Length)
             {
                 throw new System.IO.IOException("File size to small to contain checksum" + stream.Name);
             }
